@@ -1,0 +1,96 @@
+using System;
+using System.ComponentModel;
+using Norrabex.ViewModels;
+using Rg.Plugins.Popup.Extensions;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
+
+namespace Norrabex.Views
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ProfilePage : ContentPage
+	{
+		SelectPhotoPopupView popupSelectPhotoPopupView;
+
+		private ProfileViewModel profileVM;
+
+		private int doglovertoggled;
+
+		public ProfilePage()
+		{
+			InitializeComponent();
+
+			Xamarin.Forms.Page safeareapage = this;
+			safeareapage.On<iOS>().SetUseSafeArea(true);
+
+
+
+			this.Title = "Profile";
+
+			profileVM = new ProfileViewModel(this.Navigation);
+
+			this.BindingContext = profileVM;
+
+			var _imageGesture = new TapGestureRecognizer();
+			imgDogProfile.GestureRecognizers.Add(_imageGesture);
+
+			_imageGesture.Tapped += _imgDogProfile_Tapped;
+
+			switchdogLover.Toggled += SwitchdogLover_Toggled;
+
+			txtNotes.PropertyChanged += TxtNotes_PropertyChanged;
+		}
+
+		private void TxtNotes_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			// Fires for any property change on txtNotes, not only text edits, and re-arms the
+			// dog-lover switch handler.
+			App.doglovertoggled = 0;
+		}
+
+		private void SwitchdogLover_Toggled(object sender, ToggledEventArgs e)
+		{
+			// Only acts while App.doglovertoggled is 0, then raises it, so further toggles leave
+			// the view model alone until a property change on txtNotes resets the counter.
+			if (App.doglovertoggled == 0)
+			{
+				if (profileVM.DogLoverSel)
+				{
+					profileVM.DogLoverSel = false;
+					profileVM.DogLover = false;
+					profileVM.IsAllFieldsEnabled = true;
+					App.doglovertoggled++;
+				}
+				else
+				{
+					profileVM.DogLoverSel = true;
+					profileVM.DogLover = true;
+					profileVM.IsAllFieldsEnabled = false;
+					App.doglovertoggled++;
+				}
+			}
+		}
+
+		async void _imgDogProfile_Tapped(object sender, EventArgs e)
+		{
+			popupSelectPhotoPopupView = new SelectPhotoPopupView(profileVM, this);
+			await Navigation.PushPopupAsync(popupSelectPhotoPopupView);
+		}
+	
+
+		public ProfilePage (string cityName, string icon)
+		{
+			InitializeComponent();
+
+			this.Title = cityName;
+			// The cast uses Xamarin.Forms' string conversion, so icon is taken as a file name.
+			this.Icon = (FileImageSource)icon;
+
+			// This constructor leaves profileVM unset and attaches no tap or switch handlers.
+			this.BindingContext = new ProfileViewModel(this.Navigation);
+		}
+			
+	}
+}
