@@ -43,7 +43,7 @@ namespace Norrabex
 										new KeyValuePair<string, string>("DeviceId", App.DeviceToken),
 										new KeyValuePair<string, string>("DeviceType", Device.OS.ToString())
 									});
-									var response = await client.PostAsync("https://petapp.example/apis/", deviceId);
+									var response = await client.PostAsync(Helpers.Settings.ApiUrl, deviceId);
 									var item = Newtonsoft.Json.JsonConvert.DeserializeObject<LoginResponse>(response.Content.ReadAsStringAsync().Result).isSuccess;
 
 								}

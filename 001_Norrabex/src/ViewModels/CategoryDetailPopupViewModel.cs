@@ -3,7 +3,6 @@ using Norrabex.Helpers;
 using Norrabex.Models;
 using Norrabex.Utility;
 using Norrabex.Views;
-using Norrabex.Views.Popups;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -348,7 +348,7 @@ namespace Norrabex.ViewModels
                             new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                         });
 
-                        var Result = await client.PostAsync("https://dogplaces.example/apis/", formContent);
+                        var Result = await client.PostAsync(Settings.ApiUrl, formContent);
 
                         var response = Result.Content.ReadAsStringAsync().Result;
 
@@ -576,7 +576,7 @@ namespace Norrabex.ViewModels
                             new KeyValuePair<string, string>("action", "checkin_service_list"),
                         });
 
-                        var Result = await client.PostAsync("https://dogplaces.example/apis/", formContent);
+                        var Result = await client.PostAsync(Settings.ApiUrl, formContent);
 
                         var response = Result.Content.ReadAsStringAsync().Result;
 
@@ -1002,14 +1002,14 @@ namespace Norrabex.ViewModels
         private string CreateAutoCompleteRequestUri(string place_id)
         {
             var apikey = "YOUR_GOOGLE_MAPS_API_KEY";
-            var url = "https://maps.googleapis.com/maps/api/place/autocomplete/json";
+            var url = Settings.PlacesApiUrl + "autocomplete/json";
             // The argument is the raw search text, sent as the input parameter.
             return url + "?input=" + Uri.EscapeUriString(place_id) + "&key=" + apikey;
         }
         private string CreateDetailsRequestUri(string place_id)
         {
             var apikey = "YOUR_GOOGLE_MAPS_API_KEY";
-            var url = "https://maps.googleapis.com/maps/api/place/details/json";
+            var url = Settings.PlacesApiUrl + "details/json";
             return url + "?place_id=" + Uri.EscapeUriString(place_id) + "&key=" + apikey;
         }
         private async Task<Place> getPlaceDetails(string placeid)
@@ -1104,7 +1104,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("checkin_location", p.Name)
                     });
 
-                    var Result = await client.PostAsync("https://dogplaces.example/apis/", formContent);
+                    var Result = await client.PostAsync(Settings.ApiUrl, formContent);
 
 
                     var response = await Result.Content.ReadAsStringAsync();

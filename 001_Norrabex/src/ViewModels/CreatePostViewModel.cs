@@ -244,7 +244,7 @@ namespace Norrabex.ViewModels
                         // the long base64 image goes through it.
                         var content = new FormUrlEncodedImageContent(values);
                         client.DefaultRequestHeaders.Range = new RangeHeaderValue(0, 1500000);
-                        var response = await client.PostAsync("https://dogsocial.example/apis/", content);
+                        var response = await client.PostAsync(Settings.ApiUrl, content);
 
                         // Blocks on .Result inside an async method; the read still finishes
                         // because the response has already arrived.

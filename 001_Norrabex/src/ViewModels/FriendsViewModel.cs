@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using XamU.Infrastructure.Validations;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 
@@ -358,7 +357,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("action", "all_councils_breeds_search"),
                     });
 
-                        var response = await client.PostAsync("https://api.dogfriends.example/apis/", content);
+                        var response = await client.PostAsync(Settings.ApiUrl, content);
                         // Blocks on .Result after the await. The response body is read
                         // synchronously on the current thread.
                         var responseJson = response.Content.ReadAsStringAsync().Result;
@@ -418,7 +417,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                     });
 
-                        var response = await client.PostAsync("https://api.dogfriends.example/apis/", content);
+                        var response = await client.PostAsync(Settings.ApiUrl, content);
                         var responseJson = response.Content.ReadAsStringAsync().Result;
                         FriendsListModel obj_response = JsonConvert.DeserializeObject<FriendsListModel>(responseJson);
                         if (obj_response.isSuccess)
@@ -485,7 +484,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                     });
 
-                        var response = await client.PostAsync("https://api.dogfriends.example/apis/", content);
+                        var response = await client.PostAsync(Settings.ApiUrl, content);
                         var responseJson = response.Content.ReadAsStringAsync().Result;
                         FriendRequestsListModel obj_response = JsonConvert.DeserializeObject<FriendRequestsListModel>(responseJson);
                         if (obj_response.isSuccess)
@@ -548,7 +547,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                     });
 
-                        var response2 = await client.PostAsync("https://api.dogfriends.example/apis/", content);
+                        var response2 = await client.PostAsync(Settings.ApiUrl, content);
                         var responseJson = response2.Content.ReadAsStringAsync().Result;
                         FriendsMessageModel obj_response_result = JsonConvert.DeserializeObject<FriendsMessageModel>(responseJson);
                         if (obj_response_result.isSuccess)
@@ -761,7 +760,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("age", age.Trim()),
                     });
                         
-                        var response = await client.PostAsync("https://api.dogfriends.example/apis/", content);
+                        var response = await client.PostAsync(Settings.ApiUrl, content);
                         var responseJson = response.Content.ReadAsStringAsync().Result;
                         SearchFriendsResponse obj_response = JsonConvert.DeserializeObject<SearchFriendsResponse>(responseJson);
                         if (obj_response.isSuccess)
@@ -829,7 +828,7 @@ namespace Norrabex.ViewModels
                              new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                              new KeyValuePair<string, string>("friend_user_id", model.friends_user_id),
                            });
-                            var loginResponse = await client.PostAsync("https://api.dogfriends.example/apis/", loginContent);
+                            var loginResponse = await client.PostAsync(Settings.ApiUrl, loginContent);
                             var loginResponseJson = loginResponse.Content.ReadAsStringAsync().Result;
                             LoginResponse loginResult = JsonConvert.DeserializeObject<LoginResponse>(loginResponseJson);
                             if (loginResult.isSuccess)
@@ -873,7 +872,7 @@ namespace Norrabex.ViewModels
                          new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                          new KeyValuePair<string, string>("friend_user_id", model.user_id),
                       });
-                        var loginResponse = await client.PostAsync("https://api.dogfriends.example/apis/", loginContent);
+                        var loginResponse = await client.PostAsync(Settings.ApiUrl, loginContent);
                         var loginResponseJson = loginResponse.Content.ReadAsStringAsync().Result;
                         LoginResponse loginResult = JsonConvert.DeserializeObject<LoginResponse>(loginResponseJson);
                         if (loginResult.isSuccess)
@@ -912,7 +911,7 @@ namespace Norrabex.ViewModels
                          new KeyValuePair<string, string>("friend_user_id", model.friends_user_id),
                          new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                       });
-                        var loginResponse = await client.PostAsync("https://api.dogfriends.example/apis/", loginContent);
+                        var loginResponse = await client.PostAsync(Settings.ApiUrl, loginContent);
                         var loginResponseJson = loginResponse.Content.ReadAsStringAsync().Result;
                         FriendRequestResponseModel loginResult = JsonConvert.DeserializeObject<FriendRequestResponseModel>(loginResponseJson);
                         if (loginResult.isSuccess)
@@ -957,7 +956,7 @@ namespace Norrabex.ViewModels
                          new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                          new KeyValuePair<string, string>("friend_user_id", model.friends_user_id),
                       });
-                        var loginResponse = await client.PostAsync("https://api.dogfriends.example/apis/", loginContent);
+                        var loginResponse = await client.PostAsync(Settings.ApiUrl, loginContent);
                         var loginResponseJson = loginResponse.Content.ReadAsStringAsync().Result;
                         FriendRequestResponseModel loginResult = JsonConvert.DeserializeObject<FriendRequestResponseModel>(loginResponseJson);
                         if (loginResult.isSuccess)

@@ -77,7 +77,7 @@ namespace Norrabex.ViewModels
                                                 new KeyValuePair<string, string>("DeviceId", App.DeviceToken),
                                                 new KeyValuePair<string, string>("DeviceType", Device.OS.ToString())
                                             });
-                        var response = await client.PostAsync("https://dogapp.example/apis/", request);
+                        var response = await client.PostAsync(Settings.ApiUrl, request);
                         // A null or non-JSON body yields a null result or a throw; both end in the
                         // catch and show the exception text.
                         LoginResponse result = JsonConvert.DeserializeObject<LoginResponse>(response.Content.ReadAsStringAsync().Result);

@@ -263,7 +263,7 @@ namespace Norrabex.ViewModels
                                         new KeyValuePair<string, string>("subject", ""),
                                         new KeyValuePair<string, string>("content", ReplyMessage)
                                                 });
-                            var response = await client.PostAsync("https://dogapp.example/apis/", request);
+                            var response = await client.PostAsync(Settings.ApiUrl, request);
                             // The response is read into FriendRequestsListModel only for its
                             // isSuccess and error fields.
                             FriendRequestsListModel result = JsonConvert.DeserializeObject<FriendRequestsListModel>(response.Content.ReadAsStringAsync().Result);

@@ -116,7 +116,7 @@ namespace Norrabex.ViewModels
                                                 new KeyValuePair<string, string>("action", "all_dogs"),
                                                  new KeyValuePair<string, string>("user_id", Settings.Psy_UserId)
                                             });
-                        var response = await client.PostAsync("https://dogapp.example/apis/", request);
+                        var response = await client.PostAsync(Settings.ApiUrl, request);
                         AllUsersModel result = JsonConvert.DeserializeObject<AllUsersModel>(response.Content.ReadAsStringAsync().Result);
                         if (result.isSuccess)
                         {
@@ -220,7 +220,7 @@ namespace Norrabex.ViewModels
                                                 new KeyValuePair<string, string>("subject", Subject),
                                                 new KeyValuePair<string, string>("content", Message)
                                             });
-                        var response = await client.PostAsync("https://dogapp.example/apis/", request);
+                        var response = await client.PostAsync(Settings.ApiUrl, request);
                         FriendRequestsListModel result = JsonConvert.DeserializeObject<FriendRequestsListModel>(response.Content.ReadAsStringAsync().Result);
                         if (result.isSuccess)
                         {

@@ -289,7 +289,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("user_id", Norrabex.Helpers.Settings.Psy_UserId)
                         });
 
-                        var response = await client.PostAsync("https://pets.example/apis/", values);
+                        var response = await client.PostAsync(Helpers.Settings.ApiUrl, values);
 
                         // Blocks on .Result after the awaited post, so the body read is
                         // synchronous on the calling thread.

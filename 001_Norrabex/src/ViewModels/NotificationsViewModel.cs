@@ -81,7 +81,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("user_id", Helpers.Settings.Psy_UserId)
                         });
 
-                        var response = await client.PostAsync("https://pets.example/apis/", values);
+                        var response = await client.PostAsync(Helpers.Settings.ApiUrl, values);
 
                         var result = response.Content.ReadAsStringAsync().Result;
 

@@ -669,7 +669,7 @@ namespace Norrabex.ViewModels
                         {
                             new KeyValuePair<string, string>("action", "all_councils_breeds")
                         });
-                        HttpResponseMessage postReponse = await client.PostAsync("https://dogprofiles.example/apis/", values);
+                        HttpResponseMessage postReponse = await client.PostAsync(Settings.ApiUrl, values);
                         string json = postReponse.Content.ReadAsStringAsync().Result;
 
                         CouncilAndBreedModel loginResponse = JsonConvert.DeserializeObject<CouncilAndBreedModel>(json);
@@ -754,7 +754,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("dog_vaccinations",Vaccination_1_type),
                         new KeyValuePair<string, string>("dog_vet_details",VerDetails),
                     });
-                    var postReponse = await client.PostAsync("https://dogprofiles.example/apis/", values);
+                    var postReponse = await client.PostAsync(Settings.ApiUrl, values);
                     var json = postReponse.Content.ReadAsStringAsync().Result;
 
                     LoginResponse loginResponse = JsonConvert.DeserializeObject<LoginResponse>(json);
@@ -775,7 +775,7 @@ namespace Norrabex.ViewModels
                             // This is set after the profile post on the same client, so only the
                             // image request carries this header.
                             client.DefaultRequestHeaders.Range = new System.Net.Http.Headers.RangeHeaderValue(0, 1500000);
-                            var _postReponse = await client.PostAsync("https://dogprofiles.example/apis/", _values);
+                            var _postReponse = await client.PostAsync(Settings.ApiUrl, _values);
 
                             var img_json = postReponse.Content.ReadAsStringAsync().Result;
                             LoginResponse img_loginResponse = JsonConvert.DeserializeObject<LoginResponse>(img_json);
@@ -829,7 +829,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("action", "profile"),
                         new KeyValuePair<string, string>("user_id",Settings.Psy_UserId)
                     });
-                    HttpResponseMessage postReponse = await client.PostAsync("https://dogprofiles.example/apis/", values);
+                    HttpResponseMessage postReponse = await client.PostAsync(Settings.ApiUrl, values);
                     // The service returns a key containing a space. Renaming it lets it bind to
                     // the Profile_info member during deserialization.
                     String json = postReponse.Content.ReadAsStringAsync().Result.Replace("Profile info", "Profile_info");

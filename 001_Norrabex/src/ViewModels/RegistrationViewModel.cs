@@ -107,7 +107,7 @@ namespace Norrabex.ViewModels
                                         new System.Collections.Generic.KeyValuePair<string, string>("DeviceType",Device.OS.ToString())
                             });
 
-                            var response = await client.PostAsync("https://pets.example/apis/", formContent);
+                            var response = await client.PostAsync(Settings.ApiUrl, formContent);
                             // Blocks on .Result after the awaited post; the body is read
                             // synchronously, and a non-JSON or error body fails in
                             // DeserializeObject and lands in the catch below.

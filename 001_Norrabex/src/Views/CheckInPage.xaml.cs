@@ -8,7 +8,6 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Norrabex.Views.SubViews;
 using Acr.UserDialogs;
 using Plugin.Geolocator.Abstractions;
-using Norrabex.Services;
 
 namespace Norrabex.Views
 {

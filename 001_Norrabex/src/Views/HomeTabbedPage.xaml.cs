@@ -9,7 +9,7 @@ using Norrabex.Models;
 
 namespace Norrabex.Views
 {
-    public partial class HomeTabbedPage : TabbedPage
+    public partial class HomeTabbedPage : Xamarin.Forms.TabbedPage
     {
         public HomeTabbedPage()
         {

@@ -3,7 +3,6 @@ using System.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Norrabex.ViewModels;
-using XamU.Infrastructure;
 using Norrabex.UserControls;
 using Norrabex.Views;
 
