@@ -31,11 +31,10 @@ namespace Norrabex.ViewModels
             // Not awaited; the list starts empty and is filled once the first request completes.
             OnPagePreparing();
             OnNavigationCommand = new DelegateCommand(OnNavigationAsync);
-            // The returned task is discarded, so timer refreshes never update
-            // GetNotificationsList, and the timer keeps running because it returns true. Any
-            // exception is still shown in an alert each minute.
+            // Refreshes GetNotificationsList each minute; the timer keeps running because it
+            // returns true. Any exception is still shown in an alert each minute.
             Device.StartTimer(TimeSpan.FromMinutes(1),() => {
-                GetNotifications();
+                OnPagePreparing();
                 return true;
             });
         }

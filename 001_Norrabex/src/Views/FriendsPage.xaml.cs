@@ -30,7 +30,7 @@ namespace Norrabex.Views
                     try
                     {
 
-                        await FriendspageVM.GetFriendMessagesList();
+                        FriendspageVM.ShowFriendMessagesList = await FriendspageVM.GetFriendMessagesList();
                     }
                     catch (Exception)
                     {

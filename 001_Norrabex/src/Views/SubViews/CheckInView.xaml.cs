@@ -26,7 +26,7 @@ namespace Norrabex.Views.SubViews
     public partial class CheckInView : ContentView
     {
 
-        CheckInViewModel _checkInViewModel;
+        CheckInViewModel _checkInViewModel => (CheckInViewModel)BindingContext;
         int id;
         
         List<CustomPin> _customPins;
@@ -47,9 +47,7 @@ namespace Norrabex.Views.SubViews
 				public CheckInView()
         {
             InitializeComponent();
-            // The view model gets this view's Navigation, so its commands navigate from this view.
-            _checkInViewModel = new CheckInViewModel(Navigation);
-            BindingContext = _checkInViewModel;
+            // The view model is the page's, inherited, so the page's navigation drives this view.
 
             firstSetMapCenter();
 
