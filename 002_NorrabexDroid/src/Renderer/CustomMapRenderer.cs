@@ -5,10 +5,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Maps.Android;
 using Xamarin.Forms.Platform.Android;
 
-using Norrabex.Droid.Resources.drawable;
 using Android.Gms.Maps.Model;
 using Norrabex.Interfaces;
-using Norrabex.Model;
 using Xamarin.Forms.Maps;
 
 using Android.Gms.Maps;
@@ -18,7 +16,6 @@ using Android.Views;
 using Android.Widget;
 using Resource = Norrabex.Droid.Resource;
 using Android.Graphics;
-using Plugin.CurrentActivity;
 using Android.OS;
 using System.Net;
 using Norrabex.UserControls;
