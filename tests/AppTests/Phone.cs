@@ -36,9 +36,7 @@ namespace AppTests
 		/// <summary>Starts the app from its launcher, as the person taps its icon.</summary>
 		public Phone Launch(string userId = null, bool online = true, Plugin.Geolocator.Abstractions.Position location = null, string photo = null)
 		{
-			var settings = new Dictionary<string, string> { ["ApiUrl"] = Url + "/apis/", ["PlacesApiUrl"] = Url + "/maps/api/place/" };
-			if (userId != null)
-				settings["Psy_UserId"] = userId;
+			var settings = new Dictionary<string, string> { ["ApiUrl"] = Url + "/apis/", ["PlacesApiUrl"] = Url + "/maps/api/place/", ["Psy_UserId"] = userId ?? "" };
 			Screen = Headless.Phone.Launch(settings, online, location, photo);
 			return this;
 		}
