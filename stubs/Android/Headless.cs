@@ -310,7 +310,7 @@ namespace Headless
 			public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
 			public Color GetNamedColor(string name) => Color.Default;
 			public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
-			public IIsolatedStorageFile GetUserStoreForApplication() => null;
+			public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
 			public void OpenUriAction(Uri uri) => Current?.Print("url: " + uri);
 			public void QuitApplication() { }
 			public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
@@ -351,6 +351,20 @@ namespace Headless
 		class SystemResources : ISystemResourcesProvider
 		{
 			public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+		}
+
+		/// <summary>The app's own storage, a folder beside its settings (UriImageSource keeps its image cache there).</summary>
+		class AppStore : IIsolatedStorageFile
+		{
+			static readonly string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "AppStore");
+
+			static string Full(string path) => Path.Combine(root, path);
+			public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+			public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+			public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+			public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+			public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+			public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
 		}
 	}
 }
