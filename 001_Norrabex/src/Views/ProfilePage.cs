@@ -45,16 +45,16 @@ namespace Norrabex.Views
 
 		private void TxtNotes_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			// Fires for any property change on txtNotes, not only text edits, and re-arms the
-			// dog-lover switch handler.
+			// Fires for any property change on txtNotes, not only text edits; the switch handler
+			// does not read this counter.
 			App.doglovertoggled = 0;
 		}
 
 		private void SwitchdogLover_Toggled(object sender, ToggledEventArgs e)
 		{
-			// Only acts while App.doglovertoggled is 0, then raises it, so further toggles leave
-			// the view model alone until a property change on txtNotes resets the counter.
-			if (App.doglovertoggled == 0)
+			// Only acts when the switch differs from the view model's choice, so the toggle made
+			// by the profile load through the binding leaves the view model alone.
+			if (profileVM.DogLoverSel != e.Value)
 			{
 				if (profileVM.DogLoverSel)
 				{
