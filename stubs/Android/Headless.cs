@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
@@ -325,6 +326,19 @@ namespace Headless
 			};
 		}
 
+		/// <summary>The app's own file store (UriImageSource keeps its cache folder there).</summary>
+		class AppStore : IIsolatedStorageFile
+		{
+			readonly IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
+
+			public Task CreateDirectoryAsync(string path) { store.CreateDirectory(path); return Task.CompletedTask; }
+			public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(store.DirectoryExists(path));
+			public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(store.FileExists(path));
+			public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(store.GetLastWriteTime(path));
+			public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(store.OpenFile(path, mode, access));
+			public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(store.OpenFile(path, mode, access, share));
+		}
+
 		class LoopTicker : Ticker
 		{
 			int run;
@@ -351,20 +365,6 @@ namespace Headless
 		class SystemResources : ISystemResourcesProvider
 		{
 			public IResourceDictionary GetSystemResources() => new ResourceDictionary();
-		}
-
-		/// <summary>The app's own storage, a folder beside its settings (UriImageSource keeps its image cache there).</summary>
-		class AppStore : IIsolatedStorageFile
-		{
-			static readonly string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "AppStore");
-
-			static string Full(string path) => Path.Combine(root, path);
-			public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
-			public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
-			public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
-			public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
-			public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
-			public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
 		}
 	}
 }
