@@ -153,7 +153,7 @@ namespace AppTests
 			Assert.True(Step(page, "NEXT STEP"));
 		}
 
-		[Fact(Skip = "needs MediaService")]
+		[Fact]
 		public void AGalleryPhotoIsResizedShownAndUploadedOnSave()
 		{
 			using var phone = new Phone();
