@@ -310,7 +310,7 @@ namespace Headless
 			public string GetMD5Hash(string input) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
 			public Color GetNamedColor(string name) => Color.Default;
 			public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
-			public IIsolatedStorageFile GetUserStoreForApplication() => null;
+			public IIsolatedStorageFile GetUserStoreForApplication() => new Storage();
 			public void OpenUriAction(Uri uri) => Current?.Print("url: " + uri);
 			public void QuitApplication() { }
 			public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
@@ -323,6 +323,19 @@ namespace Headless
 				NamedSize.Micro => 10, NamedSize.Medium => 17, NamedSize.Large => 22, NamedSize.Body => 16,
 				NamedSize.Caption => 12, NamedSize.Header => 96, NamedSize.Title => 24, NamedSize.Subtitle => 16, _ => 14
 			};
+		}
+
+		/// <summary>The app's own storage (UriImageSource keeps its image cache there), as the platform wraps the isolated store.</summary>
+		class Storage : IIsolatedStorageFile
+		{
+			readonly System.IO.IsolatedStorage.IsolatedStorageFile store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication();
+
+			public Task CreateDirectoryAsync(string path) { store.CreateDirectory(path); return Task.CompletedTask; }
+			public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(store.DirectoryExists(path));
+			public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(store.FileExists(path));
+			public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(store.GetLastWriteTime(path));
+			public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(store.OpenFile(path, mode, access));
+			public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(store.OpenFile(path, mode, access, share));
 		}
 
 		class LoopTicker : Ticker

@@ -1,6 +1,7 @@
 // Stand-in for the Xamarin.Forms.Maps package (not served here): the map element, pins and map geometry.
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace Xamarin.Forms.Maps
 {
@@ -85,6 +86,12 @@ namespace Xamarin.Forms.Maps
 		public static readonly BindableProperty HasZoomEnabledProperty = BindableProperty.Create(nameof(HasZoomEnabled), typeof(bool), typeof(Map), true);
 
 		MapSpan visibleRegion;
+
+		public Map() => Pins.CollectionChanged += (s, e) =>
+		{
+			if (e.NewItems != null && e.NewItems.Cast<Pin>().Any(pin => pin.Label == null))
+				throw new ArgumentException("Pin must have a Label to be added to a map");
+		};
 
 		public MapType MapType { get => (MapType)GetValue(MapTypeProperty); set => SetValue(MapTypeProperty, value); }
 		public bool IsShowingUser { get => (bool)GetValue(IsShowingUserProperty); set => SetValue(IsShowingUserProperty, value); }
