@@ -77,7 +77,8 @@ namespace Norrabex.ViewModels
             IsFindMyFriendsVisible = true;
             IsFriendsListViewVisible = IsBackArrowVisible = IsCheckInViewVisible = false;
             IsCheckinActive = true;
-            StartDate = DateTime.Now;
+            // Midnight of today: GetCheckIn adds the picked time of day to it.
+            StartDate = DateTime.Today;
             DateTime time = DateTime.Now;
             // The default check-in time is one hour ahead, keeping only the time of day. At 23:30
             // this gives 00:30 while StartDate stays on today. At exactly 23:00 it gives 00:00,
@@ -333,9 +334,8 @@ namespace Norrabex.ViewModels
         private async Task<ObservableCollection<Friendsinfo>> GetFriends()
         {
             ObservableCollection<Friendsinfo> friendsList = new ObservableCollection<Friendsinfo>();
-            // This local list collects the Android friend pins and is separate from the field of
-            // the same name, which GetCheckinServices fills.
-            List<CustomPin> pins = new List<CustomPin>();
+            // The field starts afresh with the Android friend pins; GetCheckinServices adds the rest.
+            pins = new List<CustomPin>();
             try
             {
                 if (CrossConnectivity.Current.IsConnected)
@@ -486,7 +486,8 @@ namespace Norrabex.ViewModels
                             // screens. When no location is cached it is null and no
                             // current-location model is added.
                             Settings.currentPosition = await locator.GetLastKnownLocationAsync();
-                            if (Settings.currentPosition != null)
+                            // Android gets its current-position pin from GetCheckinServices.
+                            if (Settings.currentPosition != null && Device.RuntimePlatform == Device.iOS)
                             {
                                 var position = Settings.currentPosition;
 
@@ -748,7 +749,8 @@ namespace Norrabex.ViewModels
                                 }
                                 pins.Add(pin);
                             }
-                            customPins = pins;
+                            // A new list: GetFriends already published the field itself.
+                            customPins = new List<CustomPin>(pins);
                             // CustomPinsList gets its own copy, so pins added to the field later
                             // do not show up in it.
                             Device.BeginInvokeOnMainThread(() =>
@@ -930,11 +932,9 @@ namespace Norrabex.ViewModels
                         IsFriendsListViewVisible = IsBackArrowVisible = IsCheckInViewVisible = false;
                         IsCheckinActive = true;
 
-                        // Services load before friends here, the reverse of OnPagePreparing. On
-                        // iOS, GetFriends only refills pinsList and does not set customPins, so
-                        // this call leaves the iOS map pins as GetCheckinServices built them.
-                        await GetCheckinServices();
+                        // Friends load before services, as in OnPagePreparing.
                         GetFriendsList = await GetFriends();
+                        await GetCheckinServices();
 
 
 

@@ -143,10 +143,9 @@ namespace Norrabex.Views.SubViews
 
         void OnSearchTextChanged(object sender, TextChangedEventArgs e)
         {
-            // The search runs through the view model's command. ItemsSource is set again
-            // afterwards so the list shows the results that command produced.
+            // The search runs through the view model's command; the list shows its results by its
+            // binding (setting ItemsSource here dropped the binding and showed the previous list).
             _checkInViewModel.OnSearchCommand.Execute(e.NewTextValue);
-            PlacesList.ItemsSource = _checkInViewModel.SearchResultList;
         }
         
         void SearchBar_Focused(object sender, FocusEventArgs e)
