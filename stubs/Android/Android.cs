@@ -139,8 +139,6 @@ namespace Android.Views
 	{
 		readonly List<View> children = new List<View>();
 
-		public int ChildCount => children.Count;
-		public View GetChildAt(int index) => children[index];
 		public void AddView(View child) => children.Add(child);
 		internal override View Find(int id) => base.Find(id) ?? children.Select(c => c.Find(id)).FirstOrDefault(v => v != null);
 	}
@@ -237,7 +235,6 @@ namespace Android.Graphics
 
 			internal SKEncodedImageFormat Format { get; }
 			public static CompressFormat Jpeg { get; } = new CompressFormat(SKEncodedImageFormat.Jpeg);
-			public static CompressFormat Png { get; } = new CompressFormat(SKEncodedImageFormat.Png);
 		}
 	}
 

@@ -12,8 +12,6 @@ namespace Plugin.Media.Abstractions
 
 		public Stream GetStream() => File.OpenRead(Path);
 	}
-
-	public class PickMediaOptions { }
 }
 
 namespace Plugin.Media
@@ -24,7 +22,7 @@ namespace Plugin.Media
 	{
 		public bool IsPickPhotoSupported => true;
 
-		public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null) =>
+		public Task<MediaFile> PickPhotoAsync() =>
 			Task.FromResult(CrossMedia.GalleryPhoto == null ? null : new MediaFile(CrossMedia.GalleryPhoto));
 	}
 

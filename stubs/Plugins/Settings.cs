@@ -10,8 +10,6 @@ namespace Plugin.Settings.Abstractions
 	{
 		string GetValueOrDefault(string key, string defaultValue);
 		bool AddOrUpdateValue(string key, string value);
-		void Remove(string key);
-		void Clear();
 	}
 }
 
@@ -57,22 +55,6 @@ namespace Plugin.Settings
 					Save(values);
 					return true;
 				}
-			}
-
-			public void Remove(string key)
-			{
-				lock (gate)
-				{
-					var values = Load();
-					if (values.Remove(key))
-						Save(values);
-				}
-			}
-
-			public void Clear()
-			{
-				lock (gate)
-					Save(new Dictionary<string, string>());
 			}
 		}
 	}

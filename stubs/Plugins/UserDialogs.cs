@@ -6,7 +6,7 @@ using Xamarin.Forms;
 
 namespace Acr.UserDialogs
 {
-	public enum MaskType { Black, Clear, Gradient, None }
+	public enum MaskType { Black, Gradient }
 
 	public class AlertConfig
 	{
@@ -42,9 +42,6 @@ namespace Acr.UserDialogs
 		/// <summary>What the person answers to a confirm.</summary>
 		public static bool ConfirmAnswer { get; set; } = true;
 
-		/// <summary>The loading message on the screen, null when none is shown.</summary>
-		public static string LoadingText { get; private set; }
-
 		class DeviceDialogs : IUserDialogs, IProgressDialog
 		{
 			public IDisposable Alert(string message, string title = null, string okText = null) => Alert(new AlertConfig { Message = message, Title = title });
@@ -71,15 +68,12 @@ namespace Acr.UserDialogs
 
 			public void ShowLoading(string title = null, MaskType? maskType = null) => Loading(title, maskType: maskType);
 
-			public void HideLoading() => LoadingText = null;
+			public void HideLoading() { }
 
 			public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
 			{
 				if (show)
-				{
-					LoadingText = title ?? "Loading";
-					Shown?.Invoke($"loading: {LoadingText}");
-				}
+					Shown?.Invoke($"loading: {title ?? "Loading"}");
 				return this;
 			}
 

@@ -33,7 +33,6 @@ namespace Rg.Plugins.Popup.Contracts
 		event EventHandler<PopupNavigationEventArgs> Popped;
 		IReadOnlyList<PopupPage> PopupStack { get; }
 		Task PushAsync(PopupPage page, bool animate = true);
-		Task PopAsync(bool animate = true);
 		Task PopAllAsync(bool animate = true);
 	}
 }
@@ -59,13 +58,6 @@ namespace Rg.Plugins.Popup.Services
 				page.Parent = Application.Current;
 				((IPageController)page).SendAppearing();
 				Pushed?.Invoke(this, new PopupNavigationEventArgs(page));
-				return Task.CompletedTask;
-			}
-
-			public Task PopAsync(bool animate = true)
-			{
-				if (stack.Count > 0)
-					Remove(stack[stack.Count - 1]);
 				return Task.CompletedTask;
 			}
 

@@ -7,7 +7,7 @@ namespace Xamarin.Forms.Maps
 {
 	public enum MapType { Street, Satellite, Hybrid }
 
-	public enum PinType { Generic, Place, SavedPin, SearchResult }
+	public enum PinType { Generic, Place }
 
 	public struct Position
 	{
@@ -34,11 +34,8 @@ namespace Xamarin.Forms.Maps
 
 		public double Meters { get; }
 		public double Kilometers => Meters / 1000;
-		public double Miles => Meters / MetersPerMile;
 
 		public static Distance FromMiles(double miles) => new Distance(miles * MetersPerMile);
-		public static Distance FromKilometers(double kilometers) => new Distance(kilometers * 1000);
-		public static Distance FromMeters(double meters) => new Distance(meters);
 	}
 
 	public sealed class MapSpan
@@ -55,7 +52,6 @@ namespace Xamarin.Forms.Maps
 		public Position Center { get; }
 		public double LatitudeDegrees { get; }
 		public double LongitudeDegrees { get; }
-		public Distance Radius => Distance.FromKilometers(LatitudeDegrees / 2 * Math.PI / 180 * EarthRadiusKm);
 
 		public static MapSpan FromCenterAndRadius(Position center, Distance radius)
 		{
@@ -100,14 +96,11 @@ namespace Xamarin.Forms.Maps
 
 		public ObservableCollection<Pin> Pins { get; } = new ObservableCollection<Pin>();
 
-		public MapSpan LastMoveToRegion { get; private set; }
-
 		public MapSpan VisibleRegion => visibleRegion;
 
 		public void MoveToRegion(MapSpan mapSpan)
 		{
-			LastMoveToRegion = mapSpan ?? throw new ArgumentNullException(nameof(mapSpan));
-			SetVisibleRegion(mapSpan);
+			SetVisibleRegion(mapSpan ?? throw new ArgumentNullException(nameof(mapSpan)));
 		}
 
 		public void SetVisibleRegion(MapSpan value)
