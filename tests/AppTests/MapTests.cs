@@ -139,6 +139,7 @@ namespace AppTests
 			OpenMap(phone.User("Rex"));
 			Assert.Equal("FindMyFriendsView", Showing);
 			Assert.Equal(new[] { true, false, false, true, false, true }, Icons("FindMyFriendsView").Concat(Icons("CheckInView")).Concat(Icons("FriendListView")));
+			Assert.Equal(new[] { "#FF17AFC8", "#FF949292" }, new[] { "FindMyFriendsView", "CheckInView" }.Select(t => Phone.Find<Label>(Phone.Find<TopToolbarIconView>(page, v => v.Tag == t)).TextColor.ToHex()));
 			Tool("CheckInView");
 			Assert.Equal("CheckInView", Showing);
 			Assert.Equal(new[] { false, true, true, false }, Icons("FindMyFriendsView").Concat(Icons("CheckInView")));
