@@ -55,9 +55,9 @@ namespace Norrabex
 
 						}).ConfigureAwait(false);
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
-
+						await UserDialogs.Instance.AlertAsync(ex.Message, "Exception", "Okay");
 					}
 				});
 			});

@@ -180,6 +180,7 @@ namespace Headless
 		{
 			Current = null;
 			PopupNavigation.Instance.PopAllAsync(false);
+			UserDialogs.Instance.HideLoading();
 			MainLoop.Clear();
 			typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 			SubscribeDialogs();

@@ -1,16 +1,19 @@
 // Stand-in for Xam.Plugin.Media (not served here): the gallery hands out the photo the device was given.
+using System;
 using System.IO;
 using System.Threading.Tasks;
 
 namespace Plugin.Media.Abstractions
 {
-	public class MediaFile
+	public class MediaFile : IDisposable
 	{
 		public MediaFile(string path) { Path = path; }
 
 		public string Path { get; }
 
 		public Stream GetStream() => File.OpenRead(Path);
+
+		public void Dispose() { }
 	}
 }
 

@@ -44,6 +44,8 @@ namespace Acr.UserDialogs
 
 		class DeviceDialogs : IUserDialogs, IProgressDialog
 		{
+			bool loading;
+
 			public IDisposable Alert(string message, string title = null, string okText = null) => Alert(new AlertConfig { Message = message, Title = title });
 
 			public IDisposable Alert(AlertConfig config)
@@ -68,12 +70,18 @@ namespace Acr.UserDialogs
 
 			public void ShowLoading(string title = null, MaskType? maskType = null) => Loading(title, maskType: maskType);
 
-			public void HideLoading() { }
+			public void HideLoading()
+			{
+				if (loading)
+					Shown?.Invoke("loading: hidden");
+				loading = false;
+			}
 
 			public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
 			{
 				if (show)
 					Shown?.Invoke($"loading: {title ?? "Loading"}");
+				loading |= show;
 				return this;
 			}
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Threading;
 using Android.Gms.Maps.Model;
 using Android.Widget;
 using Norrabex.UserControls;
@@ -40,9 +41,9 @@ namespace AppTests
 			TimeZoneInfo.ClearCachedData();
 		}
 
-		void OpenMap(string user)
+		void OpenMap(string user, bool located = true)
 		{
-			phone.Launch(user, location: new Plugin.Geolocator.Abstractions.Position(-33.87, 151.2));
+			phone.Launch(user, location: located ? new Plugin.Geolocator.Abstractions.Position(-33.87, 151.2) : null);
 			var home = (HomeTabbedPage)phone.Screen.MainPage;
 			phone.Do(() => home.CurrentPage = home.Children[1]);
 			page = phone.Page<CheckInPage>();
@@ -80,6 +81,21 @@ namespace AppTests
 
 		static Color Colour(Grid card) => ((Grid)Phone.Find<Label>(card).Parent).BackgroundColor;
 
+		/// <summary>Searches the check-in view for the text and chooses the first place found, after the change given.</summary>
+		CheckInView Choose(string text, Action change = null)
+		{
+			Tool("CheckInView");
+			var view = Phone.Find<CheckInView>(page);
+			phone.Type(view, "Search for a place or an address", text);
+			var list = Phone.Find<CustomListView>(view);
+			phone.Until(() => Phone.Rows(list).Count == 1, "the place found");
+			change?.Invoke();
+			phone.Do(() => list.NotifyRowTapped(0, list.TemplatedItems[0]));
+			return view;
+		}
+
+		bool Crashed => phone.Lines.Any(l => l.StartsWith("crash:"));
+
 		void Places(Func<JsonNode, int, JsonNode> change, int count = 1)
 		{
 			lock (phone.State)
@@ -95,6 +111,9 @@ namespace AppTests
 			string rex = phone.User("Rex"), bella = phone.User("Bella");
 			phone.Befriend(rex, bella);
 			CheckIn(bella, DateTime.Today.AddHours(15));
+			using (var png = new SkiaSharp.SKBitmap(4, 4).Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
+				lock (phone.State)
+					phone.State.Find(bella).Photo = phone.State.Save(Convert.ToBase64String(png.ToArray()));
 			OpenMap(rex);
 
 			var friend = $"CheckIn Time : {Today} 03:00 PM";
@@ -103,9 +122,19 @@ namespace AppTests
 				Markers<FindMyFriendsView>().Select(m => (m.Title, m.Icon?.ResourceId)));
 			Assert.Equal((-33.87, 151.2), (At("Current Position").Position.Latitude, At("Current Position").Position.Longitude));
 
-			phone.Do(() => At(friend).ShowInfoWindow());
-			Assert.Equal("Bella", At(friend).InfoWindow.FindViewById<TextView>(R.Dogname).Text);
-			Assert.NotNull(At(friend).InfoWindow.FindViewById<ImageView>(R.InfoWindowImage).Bitmap);
+			// The card opens while the photo is still on its way, and shows it once it is in.
+			using (var answer = new ManualResetEventSlim())
+			using (var busy = new ManualResetEventSlim())
+			{
+				var server = new Thread(() => { lock (phone.State) { busy.Set(); answer.Wait(5000); } });
+				server.Start();
+				busy.Wait();
+				phone.Do(() => At(friend).ShowInfoWindow());
+				Assert.Equal(("Bella", null), (At(friend).InfoWindow.FindViewById<TextView>(R.Dogname).Text, At(friend).InfoWindow.FindViewById<ImageView>(R.InfoWindowImage).Bitmap));
+				answer.Set();
+				server.Join();
+			}
+			phone.Until(() => At(friend).InfoWindow.FindViewById<ImageView>(R.InfoWindowImage).Bitmap != null, "the dog's photo on the card");
 		}
 
 		[Fact]
@@ -250,6 +279,80 @@ namespace AppTests
 			OpenMap(phone.User("Rex"));
 			phone.Do(() => At("Riverbend Off-Leash Park").ShowInfoWindow());
 			Assert.Equal((Color.FromHex(colour), stars, 5 - stars, distance), (Colour(Card), Stars(Card, "rat1.png"), Stars(Card, "rat2.png"), Texts(Card)[3]));
+		}
+
+		[Fact]
+		public void WithNoKnownLocationAndNoWebsiteThePlaceCardOpensWithoutDistanceAndOffersNothing()
+		{
+			Places((p, i) =>
+			{
+				p["website"] = "";
+				return p;
+			});
+			OpenMap(phone.User("Rex"), located: false);
+			phone.Do(() => At("Riverbend Off-Leash Park").ShowInfoWindow());
+			Assert.True(Card.IsVisible);
+			Assert.Equal(new[] { "Dog Park", "Riverbend Off-Leash Park", "12 Reviews" }, Texts(Card).Take(3));
+			Assert.DoesNotContain(Texts(Card), t => t != null && t.Contains("kms"));
+			phone.Tap(Tappable(Card));
+			Assert.Contains("confirm: : Show me more?", phone.Lines);
+			Assert.False(Crashed || phone.Lines.Any(l => l.StartsWith("url:")));
+		}
+
+		[Fact]
+		public void APlaceWhoseDetailsFailCanBeChosenAndCheckingInThereReportsTheFailure()
+		{
+			var rex = phone.User("Rex");
+			OpenMap(rex);
+			var view = Choose("Green", () => { lock (phone.State) phone.State.Places.RemoveAt(2); });
+			Assert.Equal("Greenhill Library", Phone.Find<Label>(view, l => l.StyleId == "lblPlace").Text);
+			phone.Press(view, "CHECK IN");
+			phone.Shows("alert: Checkin Failed: Checkin Failed, Please try again.");
+			Assert.False(Crashed);
+			Assert.Empty(phone.State.CheckIns);
+		}
+
+		[Fact]
+		public void APlaceListThatFailsToLoadIsReportedAndTheLoadingMessageGoes()
+		{
+			phone.State.ServicesJson = "{";
+			phone.Launch(phone.User("Rex"));
+			var home = (HomeTabbedPage)phone.Screen.MainPage;
+			phone.Do(() => home.CurrentPage = home.Children[1]);
+			phone.Until(() => phone.Lines.SkipWhile(l => l != "loading: hidden").Any(l => l.StartsWith("alert: Exception: ")), "the loading message gone and the failure shown");
+		}
+
+		[Fact]
+		public void OnAPhoneInAnotherCultureFriendsAndPlacesShowWhereTheyAreAndACheckInSendsItsPlaceAndTime()
+		{
+			string rex = phone.User("Rex"), bella = phone.User("Bella");
+			phone.Befriend(rex, bella);
+			CheckIn(bella, DateTime.Today.AddHours(15));
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("ar-SA");
+			try
+			{
+				OpenMap(rex);
+				var markers = Markers<FindMyFriendsView>();
+				var friend = markers.Single(m => m.Snippet == "CheckIn Address : Riverbend Off-Leash Park");
+				Assert.Equal((-33.8731, 151.2065), (friend.Position.Latitude, friend.Position.Longitude));
+				Assert.Equal((-33.8688, 151.2093), (At("The Wagging Tail Cafe").Position.Latitude, At("The Wagging Tail Cafe").Position.Longitude));
+
+				var view = Choose("Green");
+				phone.Do(() =>
+				{
+					Phone.Find<DatePicker>(view).Date = DateTime.Today;
+					Phone.Find<TimePicker>(view).Time = new TimeSpan(15, 30, 0);
+				});
+				phone.Press(view, "CHECK IN");
+				phone.Shows("alert: Checkin Success.: You are successfully checked in.");
+				var c = phone.State.CheckIns.Single(x => x.UserId == rex);
+				Assert.Equal((DateTime.Today.AddHours(15.5).ToUniversalTime(), -33.8801, 151.2133), (c.Time, c.Latitude, c.Longitude));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

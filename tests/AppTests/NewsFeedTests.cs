@@ -210,6 +210,12 @@ namespace AppTests
 			MainLoop.Skip(TimeSpan.FromMinutes(1));
 			phone.Until(() => Shown().Length == 2, "the refreshed list");
 			Assert.Equal("Max sent you a friend request", Shown()[0]);
+
+			// Offline, the minute passes without an alert and the list stays.
+			Plugin.Connectivity.CrossConnectivity.Current.IsConnected = false;
+			MainLoop.Skip(TimeSpan.FromMinutes(1));
+			phone.Idle();
+			Assert.Equal((2, false), (Shown().Length, phone.Lines.Any(l => l.StartsWith("alert: Network Error!"))));
 		}
 
 		static string Photo(int width, int height)

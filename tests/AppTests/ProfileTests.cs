@@ -143,7 +143,7 @@ namespace AppTests
 		}
 
 		[Fact]
-		public void AFailedSaveShowsTheServersError()
+		public void AFailedSaveShowsTheServersErrorAndAFailedRequestItsException()
 		{
 			using var phone = new Phone();
 			var page = Open(phone.Launch("999"));
@@ -151,6 +151,11 @@ namespace AppTests
 			phone.Press(page, "SAVE PROFILE");
 			phone.Shows("alert: Failure: Unknown user, please sign in again.");
 			Assert.True(Step(page, "NEXT STEP"));
+
+			Settings.ApiUrl = phone.Url + "/gone/";
+			phone.Press(page, "NEXT STEP");
+			phone.Press(page, "SAVE PROFILE");
+			phone.Shows("alert: Exception: ");
 		}
 
 		[Fact]

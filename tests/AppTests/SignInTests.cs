@@ -62,6 +62,8 @@ namespace AppTests
 			using var phone = new Phone().Launch();
 			Register(phone, "Bella", "3000", "bella", "bella@mail.example", "pw123");
 			phone.Shows("alert: Success: User Registered Successfully.");
+			var lines = phone.Lines.ToList();
+			Assert.Equal("loading: hidden", lines[lines.IndexOf("alert: Success: User Registered Successfully.") - 1]);
 			phone.Until(() => phone.Screen.Top is SigninPage, "the sign-in page");
 			var user = phone.State.Users.Single();
 			Assert.Equal(("bella", "bella@mail.example", "Bella", "3000"), (user.Username, user.Email, user["dog_name"], user["dog_post_code"]));
@@ -107,7 +109,7 @@ namespace AppTests
 			phone.Press(phone.Page<ProfilePage>(), "LOGOUT");
 			Assert.IsType<SigninPage>(phone.Screen.MainPage);
 			Assert.Equal("", Settings.Psy_UserId);
-			Assert.Equal("page: SigninPage", phone.Lines.Last());
+			Assert.Equal("page: SigninPage", phone.Lines.Last(l => !l.StartsWith("loading:")));
 		}
 
 		[Fact]

@@ -23,7 +23,7 @@ namespace Norrabex.Utility
         public static AddServicesListModel FindNearestCity(double lat, double lng, AddServicesModel services)
         {
             return services?.service?
-                .OrderBy(s => DistanceKm(lat, lng, Convert.ToDouble(s.latitude), Convert.ToDouble(s.longitude)))
+                .OrderBy(s => DistanceKm(lat, lng, Convert.ToDouble(s.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(s.longitude, CultureInfo.InvariantCulture)))
                 .FirstOrDefault();
         }
 

@@ -6,6 +6,7 @@ using Norrabex.Views;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -286,7 +287,7 @@ namespace Norrabex.ViewModels
 
                     // The listing's coordinates are parsed from its latitude and longitude values.
                     // The user's position comes from the location above.
-                    var Distance = Utility.Utility.CalculateDistance(Convert.ToDouble(ServiceItem.latitude), Convert.ToDouble(ServiceItem.longitude), latitude, longitude);
+                    var Distance = Utility.Utility.CalculateDistance(Convert.ToDouble(ServiceItem.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(ServiceItem.longitude, CultureInfo.InvariantCulture), latitude, longitude);
 
                     // The distance is shown in whole kilometres by keeping only the part before
                     // the first '.'. Distances under one kilometre keep their decimals, so the

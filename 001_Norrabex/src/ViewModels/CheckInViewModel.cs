@@ -77,12 +77,12 @@ namespace Norrabex.ViewModels
             IsFindMyFriendsVisible = true;
             IsFriendsListViewVisible = IsBackArrowVisible = IsCheckInViewVisible = false;
             IsCheckinActive = true;
-            // Midnight of today: GetCheckIn adds the picked time of day to it.
-            StartDate = DateTime.Today;
+            // Midnight of the default day: GetCheckIn adds the picked time of day to it.
+            StartDate = DateTime.Now.AddHours(1).Date;
             DateTime time = DateTime.Now;
             // The default check-in time is one hour ahead, keeping only the time of day. At 23:30
-            // this gives 00:30 while StartDate stays on today. At exactly 23:00 it gives 00:00,
-            // which GetCheckIn treats as no time chosen.
+            // this gives 00:30 on tomorrow's StartDate. At exactly 23:00 it gives 00:00, which
+            // GetCheckIn treats as no time chosen.
             time = time.AddHours(1);
             StartTime = time.TimeOfDay;
             OnPagePreparing();
@@ -334,8 +334,9 @@ namespace Norrabex.ViewModels
         private async Task<ObservableCollection<Friendsinfo>> GetFriends()
         {
             ObservableCollection<Friendsinfo> friendsList = new ObservableCollection<Friendsinfo>();
-            // The field starts afresh with the Android friend pins; GetCheckinServices adds the rest.
+            // The fields start afresh with the friend pins; GetCheckinServices adds the rest.
             pins = new List<CustomPin>();
+            pinsList = new List<IOSCustomPinModel>();
             try
             {
                 if (CrossConnectivity.Current.IsConnected)
@@ -362,10 +363,10 @@ namespace Norrabex.ViewModels
                             {
                                 bool isNotCheckIn = false;
                                 // Server check-in times are read in the fixed form "dd/MM/yyyy
-                                // HH:mm:ss". Any other form throws, and the catch below then ends
-                                // the whole loop: friends already added are returned and the rest
-                                // are dropped.
-                                DateTime strTime = DateTime.ParseExact(owner.status, "dd/MM/yyyy HH:mm:ss", null);
+                                // HH:mm:ss", whatever the phone's culture. Any other form throws,
+                                // and the catch below then ends the whole loop: friends already
+                                // added are returned and the rest are dropped.
+                                DateTime strTime = DateTime.ParseExact(owner.status, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                                 // ParseExact gives an Unspecified kind, which ToLocalTime treats
                                 // as UTC. So server times are taken as UTC, which matches
                                 // GetCheckIn sending UTC.
@@ -443,8 +444,7 @@ namespace Norrabex.ViewModels
 
 
 
-                                    Position position = new Position(Convert.ToDouble(owner.latitude), Convert.ToDouble(owner.longitude));
-                                    pinsList = new List<IOSCustomPinModel>();
+                                    Position position = new Position(Convert.ToDouble(owner.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(owner.longitude, CultureInfo.InvariantCulture));
                                     if (Device.RuntimePlatform == Device.iOS)
                                     {
                                         IOSCustomPinModel model = new IOSCustomPinModel();
@@ -500,8 +500,8 @@ namespace Norrabex.ViewModels
                                 model.status = "";
                                 model.name = "";
                                 model.dog_image = "";
-                                model.latitude = current.Latitude.ToString();
-                                model.longitude = current.Longitude.ToString();
+                                model.latitude = current.Latitude.ToString(CultureInfo.InvariantCulture);
+                                model.longitude = current.Longitude.ToString(CultureInfo.InvariantCulture);
                                 model.pinType = "CurrentLocType";
                                 pinsList.Add(model);
 
@@ -623,7 +623,7 @@ namespace Norrabex.ViewModels
                                 else
                                 {
                                     id++;
-                                    Position position = new Position(Convert.ToDouble(owner.latitude), Convert.ToDouble(owner.longitude));
+                                    Position position = new Position(Convert.ToDouble(owner.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(owner.longitude, CultureInfo.InvariantCulture));
                                     pins.Add(new CustomPin
                                     {
                                         Address = owner.address,
@@ -655,7 +655,8 @@ namespace Norrabex.ViewModels
                             // Current falls back to default(Position), which is (0,0), when the
                             // device has no last known location.
                             Position Current = Settings.currentPosition != null ? new Position(Settings.currentPosition.Latitude, Settings.currentPosition.Longitude) : default(Position);
-                            if (Settings.currentPosition != null)
+                            // iOS gets its current-position pin from the model GetFriends put in pinsList.
+                            if (Settings.currentPosition != null && Device.RuntimePlatform != Device.iOS)
                             {
                                 var position = Settings.currentPosition;
                                 Position current = new Position(position.Latitude, position.Longitude);
@@ -678,15 +679,14 @@ namespace Norrabex.ViewModels
                                 });
 
                             }
-                            // pinsList can hold models from GetFriends (friend check-ins on iOS,
-                            // and the current location on both platforms) plus the service models
-                            // added above on iOS. Each one becomes a CustomPin with the next
-                            // running id, after the service and current-position ids.
+                            // On iOS, pinsList holds models from GetFriends (friend check-ins and
+                            // the current location) plus the service models added above. Each one
+                            // becomes a CustomPin with the next running id.
                             foreach (IOSCustomPinModel model in pinsList)
                             {
                                 id++;
 
-                                Position position = new Position(Convert.ToDouble(model.latitude), Convert.ToDouble(model.longitude));
+                                Position position = new Position(Convert.ToDouble(model.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(model.longitude, CultureInfo.InvariantCulture));
 
                                 CustomPin pin = new CustomPin();
                                 if (model.pinType == "servicetype")
@@ -712,17 +712,17 @@ namespace Norrabex.ViewModels
                                 {
                                     pin.Address = model.address;
                                     pin.Id = id.ToString();
-                                    pin.Label = model.post_title;
+                                    pin.Label = "Current Position";
                                     pin.Position = Current;
                                     pin.Type = PinType.Place;
-                                    pin.pintype = "servicetype";
+                                    pin.pintype = "CurrentLocType";
                                     pin.location = model.address;
                                     pin.Website = model.website;
                                     pin.icons = model.icons;
                                     pin.Pin = new Pin()
                                     {
                                         Position = Current,
-                                        Label = model.post_title
+                                        Label = "Current Position"
                                     };
                                 }
                                 else
@@ -765,19 +765,22 @@ namespace Norrabex.ViewModels
                         }
                         else
                         {
+                            UserDialogs.Instance.HideLoading();
                             await UserDialogs.Instance.AlertAsync(objUPLW.error, "Login Error", "Okay");
                         }
                     }
                 }
                 else
                 {
+                    UserDialogs.Instance.HideLoading();
                     await UserDialogs.Instance.AlertAsync("No Network Connection found, Please try again", "Network Error!", "Okay");
                 }
 
             }
             catch (Exception ex)
             {
-
+                UserDialogs.Instance.HideLoading();
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
             // This runs on every exit, including failure and no network, so Constants.customPins
             // holds whatever pins have built up in the field.
@@ -795,8 +798,8 @@ namespace Norrabex.ViewModels
                     return;
                 }
                 // getPlaceDetails returns null on any failure. GetCheckIn then returns an empty
-                // string, that deserializes to null, and the method ends in the catch below
-                // without any alert.
+                // string, that deserializes to null, and the method ends in the catch below,
+                // which reports the failed check-in.
                 Place objResult = await getPlaceDetails(PlaceID);
 
                 var response = await GetCheckIn(objResult);
@@ -839,7 +842,7 @@ namespace Norrabex.ViewModels
             }
             catch (Exception ex)
             {
-
+                await UserDialogs.Instance.AlertAsync("Checkin Failed, Please try again.", "Checkin Failed", "Okay");
             }
         }
         #endregion
@@ -881,11 +884,13 @@ namespace Norrabex.ViewModels
                 GridMain = false;
                 GridSub = true;
 
-                // The lambda runs later on the UI thread, outside this method's try/catch. If
-                // PlaceData is null when details fail, the exception is raised there.
+                // The lambda runs later on the UI thread, outside this method's try/catch. When
+                // the details fail, PlaceData is null and the map is left as it is.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     PlaceData = await getPlaceDetails(PlaceID);
+                    if (PlaceData == null)
+                        return;
                     Position position = new Position(Convert.ToDouble(PlaceData.Latitude), Convert.ToDouble(PlaceData.Longitude));
                     CustomPin pin = new CustomPin()
                     {
@@ -1004,7 +1009,7 @@ namespace Norrabex.ViewModels
             var apikey = "YOUR_GOOGLE_MAPS_API_KEY";
             var url = Settings.PlacesApiUrl + "autocomplete/json";
             // The argument is the raw search text, sent as the input parameter.
-            return url + "?input=" + Uri.EscapeUriString(place_id) + "&key=" + apikey;
+            return url + "?input=" + Uri.EscapeDataString(place_id) + "&key=" + apikey;
         }
         private string CreateDetailsRequestUri(string place_id)
         {
@@ -1017,9 +1022,9 @@ namespace Norrabex.ViewModels
             try
             {
                 string requestUri = CreateDetailsRequestUri(placeid);
-                HttpClient http = new HttpClient();
+                using HttpClient http = new HttpClient();
                 HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, requestUri);
-                HttpResponseMessage json = await http.SendAsync(request);
+                using HttpResponseMessage json = await http.SendAsync(request);
 
                 // This returns null for a non-success status, a body of "ERROR" or any exception,
                 // and callers must handle null.
@@ -1044,9 +1049,9 @@ namespace Norrabex.ViewModels
             try
             {
                 string requestUri = CreateAutoCompleteRequestUri(newTextValue);
-                HttpClient http = new HttpClient();
+                using HttpClient http = new HttpClient();
                 HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, requestUri);
-                HttpResponseMessage json = await http.SendAsync(request);
+                using HttpResponseMessage json = await http.SendAsync(request);
 
                 if (!json.IsSuccessStatusCode)
                     return null;
@@ -1073,7 +1078,7 @@ namespace Norrabex.ViewModels
             {
                 combine = StartDate + DateTime.Now.TimeOfDay;
 
-                MyDate = combine.ToString("yyyy-MM-dd HH:mm:ss");
+                MyDate = combine.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 
             }
             else
@@ -1081,14 +1086,15 @@ namespace Norrabex.ViewModels
                 // Assuming StartDate is midnight of the chosen day, a StartTime of 15:30 gives
                 // that day at 15:30:00.
                 combine = StartDate + StartTime;
-                MyDate = combine.ToString("yyyy-MM-dd HH:mm:ss");
+                MyDate = combine.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             }
 
             // Parsing the string back gives an Unspecified kind, which ConvertTime treats as local
             // time before converting to UTC. For example, 15:30 at UTC+2 is sent as 13:30. The
-            // round trip through the string also drops fractions of a second.
-            var CheckInTime = TimeZoneInfo.ConvertTime(Convert.ToDateTime(MyDate), TimeZoneInfo.Utc);
-            MyDate = CheckInTime.ToString("yyyy-MM-dd HH:mm:ss");
+            // round trip through the string also drops fractions of a second. The text is in the
+            // Gregorian form the server reads, whatever the phone's culture.
+            var CheckInTime = TimeZoneInfo.ConvertTime(Convert.ToDateTime(MyDate, CultureInfo.InvariantCulture), TimeZoneInfo.Utc);
+            MyDate = CheckInTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             try
             {
                 using (var client = new HttpClient())
@@ -1098,8 +1104,8 @@ namespace Norrabex.ViewModels
                     {
                         new KeyValuePair<string, string>("action", "checkin"),
                         new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
-                        new KeyValuePair<string, string>("latitude", p.Latitude.ToString()),
-                        new KeyValuePair<string, string>("longitude", p.Longitude.ToString()),
+                        new KeyValuePair<string, string>("latitude", p.Latitude.ToString(CultureInfo.InvariantCulture)),
+                        new KeyValuePair<string, string>("longitude", p.Longitude.ToString(CultureInfo.InvariantCulture)),
                         new KeyValuePair<string, string>("checkin_datetime", MyDate),
                         new KeyValuePair<string, string>("checkin_location", p.Name)
                     });
@@ -1347,32 +1353,36 @@ namespace Norrabex.ViewModels
 
                 var lastPosition = Settings.currentPosition;
                 var request = new GeolocationRequest(GeolocationAccuracy.Best);
-                // Essentials returns null when the device has no cached location.
+                // Essentials returns null when the device has no cached location, and the distance
+                // is then left out.
                 var location = await Geolocation.GetLastKnownLocationAsync();
-                var ReadlLat = location.Latitude;
-                var ReadlLog = location.Longitude;
-                // Service coordinates go first and the device coordinates second. The result is a
-                // string, split on '.' below.
-                var finalUrl_km = Utility.Utility.CalculateDistance(Convert.ToDouble(ServiceItem.latitude),Convert.ToDouble(ServiceItem.longitude), ReadlLat, ReadlLog);
-
-                // Distances under one keep their fraction ("0.42" becomes "0.42kms  from you").
-                // Larger ones keep only the whole part, truncated rather than rounded ("12.7"
-                // becomes "12kms  from you"). Text without a '.' is shown as it is.
-                var count = finalUrl_km.Split('.');
-                if (count.Count() > 1)
+                if (location != null)
                 {
-                    if (count[0] == "0")
+                    var ReadlLat = location.Latitude;
+                    var ReadlLog = location.Longitude;
+                    // Service coordinates go first and the device coordinates second. The result is a
+                    // string, split on '.' below.
+                    var finalUrl_km = Utility.Utility.CalculateDistance(Convert.ToDouble(ServiceItem.latitude, CultureInfo.InvariantCulture),Convert.ToDouble(ServiceItem.longitude, CultureInfo.InvariantCulture), ReadlLat, ReadlLog);
+
+                    // Distances under one keep their fraction ("0.42" becomes "0.42kms  from you").
+                    // Larger ones keep only the whole part, truncated rather than rounded ("12.7"
+                    // becomes "12kms  from you"). Text without a '.' is shown as it is.
+                    var count = finalUrl_km.Split('.');
+                    if (count.Count() > 1)
                     {
-                        DistanceFromYou = finalUrl_km + "kms  from you";
+                        if (count[0] == "0")
+                        {
+                            DistanceFromYou = finalUrl_km + "kms  from you";
+                        }
+                        else
+                        {
+                            DistanceFromYou = count[0] + "kms  from you";
+                        }
                     }
                     else
                     {
-                        DistanceFromYou = count[0] + "kms  from you";
+                        DistanceFromYou = finalUrl_km + "kms  from you";
                     }
-                }
-                else
-                {
-                    DistanceFromYou = finalUrl_km + "kms  from you";
                 }
                 string FinalPoiRatings = string.Empty;
 

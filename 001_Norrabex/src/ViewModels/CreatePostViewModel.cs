@@ -137,8 +137,8 @@ namespace Norrabex.ViewModels
         }
 
         /// <summary>
-        /// Any failure while picking or resizing is swallowed, leaving the earlier photo fields
-        /// untouched.
+        /// Any failure while picking or resizing is shown in an alert, leaving the earlier photo
+        /// fields untouched.
         /// </summary>
         public async Task SelectPhotoAsync()
         {
@@ -149,7 +149,7 @@ namespace Norrabex.ViewModels
                     return;
                 }
 
-                var file = await CrossMedia.Current.PickPhotoAsync();
+                using var file = await CrossMedia.Current.PickPhotoAsync();
 
                 // Null means the user cancelled the picker, so nothing changes.
                 if (file == null)
@@ -157,7 +157,7 @@ namespace Norrabex.ViewModels
 
                 App.imgFilePath = file.Path;
 
-                var ImageStream = file.GetStream();
+                using var ImageStream = file.GetStream();
 
                 byte[] ImageByteData;
 
@@ -188,8 +188,9 @@ namespace Norrabex.ViewModels
                 post_image = ImageSource.FromStream(() => { return new MemoryStream(ImageByteData); });
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
         }
 

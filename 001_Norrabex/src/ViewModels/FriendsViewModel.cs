@@ -809,7 +809,7 @@ namespace Norrabex.ViewModels
         /// <summary>
         /// The parameter is expected to be a Friendsinfo. The row is removed only after the user
         /// confirms and the service reports success. Any exception, including a failed cast or
-        /// lookup, is caught and ignored without an alert.
+        /// lookup, is caught and shown in an alert.
         /// </summary>
         public async void OnUnfriendAsync(object obj)
         {
@@ -850,12 +850,13 @@ namespace Norrabex.ViewModels
             }
             catch (Exception ex)
             {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
         }
         /// <summary>
         /// Sends a friend request for a search result, passed in as the Friends row. The search
         /// list is left unchanged either way, so the same dog can be requested again. Exceptions
-        /// are caught and ignored with no alert.
+        /// are caught and shown in an alert.
         /// </summary>
         public async void OnAddfriendAsync(object obj)
         {
@@ -888,6 +889,7 @@ namespace Norrabex.ViewModels
             }
             catch (Exception ex)
             {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
         }
         /// <summary>
@@ -933,6 +935,7 @@ namespace Norrabex.ViewModels
             catch(Exception ex)
             {
                 UserDialogs.Instance.Loading().Hide();
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
         }
         /// <summary>
@@ -979,6 +982,7 @@ namespace Norrabex.ViewModels
             catch(Exception ex)
             {
                 UserDialogs.Instance.Loading().Hide();
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
         }
     }

@@ -272,7 +272,8 @@ namespace Norrabex.ViewModels
 
         /// <summary>
         /// Returns an empty collection rather than null on no connection, a failed response or any
-        /// exception, so callers can always assign the result to a bound property.
+        /// exception (shown in an alert), so callers can always assign the result to a bound
+        /// property.
         /// </summary>
         private async Task<ObservableCollection<ShowFeed>> GetFriendsList()
         {
@@ -336,7 +337,7 @@ namespace Norrabex.ViewModels
                                     // Repeatedly skips past the first 5 characters and looks for a
                                     // later "http", so only the last URL of a chain is kept as the
                                     // image.
-                                    while(true)
+                                    while(image.Length > 5)
                                     {
                                         int imageCount = image.Substring(5).LastIndexOf("http");
                                         if (imageCount == -1)
@@ -416,7 +417,7 @@ namespace Norrabex.ViewModels
             }
             catch (Exception ex)
             {
-
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
             return friendsList;
         }

@@ -31,10 +31,12 @@ namespace Norrabex.ViewModels
             // Not awaited; the list starts empty and is filled once the first request completes.
             OnPagePreparing();
             OnNavigationCommand = new DelegateCommand(OnNavigationAsync);
-            // Refreshes GetNotificationsList each minute; the timer keeps running because it
-            // returns true. Any exception is still shown in an alert each minute.
+            // Refreshes GetNotificationsList each minute while the phone is online, so being
+            // offline neither alerts nor empties the list; the timer keeps running because it
+            // returns true. Any exception is still shown in an alert.
             Device.StartTimer(TimeSpan.FromMinutes(1),() => {
-                OnPagePreparing();
+                if (CrossConnectivity.Current.IsConnected)
+                    OnPagePreparing();
                 return true;
             });
         }
@@ -118,7 +120,7 @@ namespace Norrabex.ViewModels
             }
             catch (Exception ex)
             {
-                // Unlike the news feed, failures are surfaced as an alert showing the raw
+                // As in the news feed, failures are surfaced as an alert showing the raw
                 // exception message.
                 await Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }

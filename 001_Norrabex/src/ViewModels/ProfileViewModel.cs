@@ -777,7 +777,7 @@ namespace Norrabex.ViewModels
                             client.DefaultRequestHeaders.Range = new System.Net.Http.Headers.RangeHeaderValue(0, 1500000);
                             var _postReponse = await client.PostAsync(Settings.ApiUrl, _values);
 
-                            var img_json = postReponse.Content.ReadAsStringAsync().Result;
+                            var img_json = _postReponse.Content.ReadAsStringAsync().Result;
                             LoginResponse img_loginResponse = JsonConvert.DeserializeObject<LoginResponse>(img_json);
                         }
 
@@ -805,8 +805,9 @@ namespace Norrabex.ViewModels
             }
             catch (Exception ex)
             {
-                // Any exception during save only closes the spinner, with no message to the user.
+                // Any exception during save closes the spinner and tells the user.
                 UserDialogs.Instance.Loading().Hide();
+                await Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
         }
 
@@ -894,6 +895,7 @@ namespace Norrabex.ViewModels
             }
             catch (Exception ex)
             {
+                await Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
             // This runs after the catch, so the age picker is set even when the profile request
             // failed.

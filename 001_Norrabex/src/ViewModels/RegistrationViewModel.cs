@@ -117,6 +117,9 @@ namespace Norrabex.ViewModels
                             // which is shown as an "Exception" alert.
                             if (req.isSuccess)
                             {
+                                // Hidden first so the success alert and sign-in are not covered by
+                                // the loading mask.
+                                UserDialogs.Instance.Loading().Hide();
                                 await UserDialogs.Instance.AlertAsync("User Registered Successfully.", "Success", "Okay");
                                 await _navigation.PushModalAsync(new SigninPage());
                                 // Resets the form only after sign-in has been pushed, so a later
@@ -126,7 +129,7 @@ namespace Norrabex.ViewModels
                             else
                             {
                                 // Hidden here so the error alert is not covered by the loading
-                                // mask; line 125 hides it again, which has no further effect.
+                                // mask; the hide below runs again, which has no further effect.
                                 UserDialogs.Instance.Loading().Hide();
                                 await UserDialogs.Instance.AlertAsync(req.error, "Error", "Okay");
                             }

@@ -137,14 +137,13 @@ namespace Norrabex.Views
                 // The card is parked off-screen again so the next ShowDialog starts from the
                 // bottom.
                 dialog.TranslationY = PopUpBgLayout.Height;
-                OnDialogClosing(new EventArgs());
+                OnDialogClosed(new EventArgs());
             });
             // Popping all popups closes every open popup, not only this one, and it runs without
             // waiting for the "hideMenu" animation, so the pop can start while the card is still
             // sliding down.
             await Navigation.PopAllPopupAsync(true);
-            // Together with the call in the "hideMenu" finish callback, DialogClosing can be
-            // raised twice per close, so handlers must tolerate repeats.
+            // DialogClosing is raised once the popup is popped, and DialogClosed when the slide ends.
             OnDialogClosing(new EventArgs());
         }
 

@@ -102,10 +102,10 @@ namespace Norrabex.Views
         {
             string YesOrNo = await UserDialogs.Instance.ConfirmAsync("Show me more?", null, "YES", "NO") ?
                                 "YES" : "NO";
-            if (!YesOrNo.Equals("NO"))
+            // A place with no website, or one that is not an absolute address, opens nothing.
+            if (!YesOrNo.Equals("NO") && Uri.TryCreate(chVM.Website, UriKind.Absolute, out Uri website))
             {
-                // new Uri throws when Website is null or not an absolute URI.
-                Device.OpenUri(new Uri(chVM.Website));
+                Device.OpenUri(website);
             }
         }
 

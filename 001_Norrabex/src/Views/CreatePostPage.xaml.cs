@@ -42,6 +42,9 @@ namespace Norrabex.Views
         async void SelectPostImage_Tapped(object sender, System.EventArgs e)
         {
             await postVM.SelectPhotoAsync();
+            // No photo was chosen, so the choice stays open.
+            if (string.IsNullOrEmpty(postVM.post_imageBase64))
+                return;
 
             // Shown only after the SelectPhotoAsync await completes, so the preview appears once
             // the view model's photo step is done; the three panels are kept mutually exclusive,

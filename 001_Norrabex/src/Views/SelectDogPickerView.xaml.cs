@@ -135,11 +135,11 @@ namespace Norrabex.Views
                 // Resetting the offset leaves the dialog below view for the next ShowDialog.
                 dialog.TranslationY = PopUpBgLayout.Height;
 
-                OnDialogClosing(new EventArgs());
+                OnDialogClosed(new EventArgs());
             });
 
-            // The pop-up is removed without waiting for the slide, so DialogClosing can fire both
-            // here and when the animation ends.
+            // The pop-up is removed without waiting for the slide, so DialogClosing fires here and
+            // DialogClosed when the animation ends.
             await Navigation.PopAllPopupAsync(true);
             OnDialogClosing(new EventArgs());
         }

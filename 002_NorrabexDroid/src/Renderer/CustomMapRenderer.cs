@@ -18,6 +18,7 @@ using Resource = Norrabex.Droid.Resource;
 using Android.Graphics;
 using Android.OS;
 using System.Net;
+using System.Threading.Tasks;
 using Norrabex.UserControls;
 
 namespace Norrabex.Droid.Renderer
@@ -34,6 +35,8 @@ namespace Norrabex.Droid.Renderer
         string pinType = string.Empty;
         string ItemId = string.Empty;
         List<Marker> markerList = new List<Marker>();
+        // Dog photos already downloaded, by address.
+        Dictionary<string, Bitmap> dogImages = new Dictionary<string, Bitmap>();
         CustomMap map;
         double lat;
         double Long;
@@ -52,9 +55,10 @@ namespace Norrabex.Droid.Renderer
 
             if (e.OldElement != null)
             {
-                // Unhooks the handler from the map being replaced so a reused renderer does not
-                // raise the click twice.
+                // Unhooks the handlers from the map being replaced so a reused renderer does not
+                // raise the clicks twice.
                 NativeMap.InfoWindowClick -= OnInfoWindowClick;
+                NativeMap.MapClick -= Map_MapClick;
             }
 
             if (e.NewElement != null)
@@ -348,10 +352,23 @@ namespace Norrabex.Droid.Renderer
                 {
                     if (customPin.dog_image != null)
                     {
-                        // The photo is fetched before the card is returned, so the card appears
-                        // only after the download ends, and a failed download throws from here.
-                        Bitmap imageBitmap = GetImageBitmapFromUrl(customPin.dog_image);
-                        ImagLogo.SetImageBitmap(imageBitmap);
+                        // The photo is downloaded off the UI thread; once it is in, the card is
+                        // shown again and takes it from dogImages. A failed download leaves the
+                        // card without it.
+                        if (dogImages.TryGetValue(customPin.dog_image, out Bitmap imageBitmap))
+                        {
+                            ImagLogo.SetImageBitmap(imageBitmap);
+                        }
+                        else
+                        {
+                            var url = customPin.dog_image;
+                            Task.Run(() => GetImageBitmapFromUrl(url)).ContinueWith(t => Device.BeginInvokeOnMainThread(() =>
+                            {
+                                dogImages[url] = t.Result;
+                                if (marker.IsInfoWindowShown)
+                                    marker.ShowInfoWindow();
+                            }), TaskContinuationOptions.OnlyOnRanToCompletion);
+                        }
                     }
                 }
                

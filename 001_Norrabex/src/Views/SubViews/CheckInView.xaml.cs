@@ -1,6 +1,7 @@
 using ImageCircle.Forms.Plugin.Abstractions;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Norrabex.Models;
 using Norrabex.UserControls;
 using Rg.Plugins.Popup.Extensions;
@@ -176,8 +177,8 @@ namespace Norrabex.Views.SubViews
                      // its pin "1", the next "2".
                      id = id + 1;
                 }
-                var position = new Xamarin.Forms.Maps.Position(Convert.ToDouble(address.latitude), Convert.ToDouble(address.longitude));
-                var openMapPosition = new Xamarin.Forms.Maps.Position(Convert.ToDouble(address.latitude), Convert.ToDouble(address.longitude));
+                var position = new Xamarin.Forms.Maps.Position(Convert.ToDouble(address.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(address.longitude, CultureInfo.InvariantCulture));
+                var openMapPosition = new Xamarin.Forms.Maps.Position(Convert.ToDouble(address.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(address.longitude, CultureInfo.InvariantCulture));
 
                 var pin = new Xamarin.Forms.Maps.Pin()
                 {
@@ -228,7 +229,7 @@ namespace Norrabex.Views.SubViews
                         {
                             foreach (var address in _checkInViewModel.pinsList)
                             {
-                                var openMapPosition = new Xamarin.Forms.Maps.Position(Convert.ToDouble(address.latitude), Convert.ToDouble(address.longitude));
+                                var openMapPosition = new Xamarin.Forms.Maps.Position(Convert.ToDouble(address.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(address.longitude, CultureInfo.InvariantCulture));
 
                                 var pin = new Xamarin.Forms.Maps.Pin()
                                 {
