@@ -16,7 +16,7 @@ namespace Norrabex
 	{
 		public App()
 		{
-			this.AppInitializeStep1();
+			this.InitializeApp();
 
 			// The message payload is ignored. The token is read from App.DeviceToken, so it must
 			// be set before this message is sent.
@@ -36,15 +36,15 @@ namespace Norrabex
 								{
 									// The form carries the action, stored user id, token and
 									// platform name.
-									var deviceId = new FormUrlEncodedContent(new[]
+									var content = new FormUrlEncodedContent(new[]
 									{
 										new KeyValuePair<string, string>("action", "update_device_id"),
 										new KeyValuePair<string, string>("userID", Helpers.Settings.Psy_UserId),
 										new KeyValuePair<string, string>("DeviceId", App.DeviceToken),
 										new KeyValuePair<string, string>("DeviceType", Device.OS.ToString())
 									});
-									var response = await client.PostAsync(Helpers.Settings.ApiUrl, deviceId);
-									var item = Newtonsoft.Json.JsonConvert.DeserializeObject<LoginResponse>(response.Content.ReadAsStringAsync().Result).isSuccess;
+									var response = await client.PostAsync(Helpers.Settings.ApiUrl, content);
+									var isSuccess = Newtonsoft.Json.JsonConvert.DeserializeObject<LoginResponse>(response.Content.ReadAsStringAsync().Result).isSuccess;
 
 								}
 							}
@@ -89,7 +89,7 @@ namespace Norrabex
 
 		}
 
-		private void AppInitializeStep1()
+		private void InitializeApp()
 		{
 			InitializeComponent();
 
