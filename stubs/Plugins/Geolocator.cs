@@ -56,15 +56,6 @@ namespace Xamarin.Essentials
 {
 	using Plugin.Geolocator;
 
-	public enum GeolocationAccuracy { Default, Lowest, Low, Medium, High, Best }
-
-	public class GeolocationRequest
-	{
-		public GeolocationRequest(GeolocationAccuracy accuracy) { DesiredAccuracy = accuracy; }
-
-		public GeolocationAccuracy DesiredAccuracy { get; set; }
-	}
-
 	public class Location
 	{
 		public Location(double latitude, double longitude)

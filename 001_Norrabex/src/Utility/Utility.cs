@@ -20,7 +20,7 @@ namespace Norrabex.Utility
         /// <summary>
         /// The place closest to the given point, or null when there is none.
         /// </summary>
-        public static AddServicesListModel FindNearestCity(double lat, double lng, AddServicesModel services)
+        public static AddServicesListModel FindNearestPlace(double lat, double lng, AddServicesModel services)
         {
             return services?.service?
                 .OrderBy(s => DistanceKm(lat, lng, Convert.ToDouble(s.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(s.longitude, CultureInfo.InvariantCulture)))

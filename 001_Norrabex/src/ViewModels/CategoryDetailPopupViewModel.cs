@@ -249,8 +249,6 @@ namespace Norrabex.ViewModels
             // defaults: null strings, all ten star flags false, and the default colour.
             if (!string.IsNullOrEmpty(Constants.Selectedplacecategory))
             {
-                var CategoryType = Constants.SelectedItemId;
-                var SavedPlacesLists = Constants.ServiceList;
                 // If several listings share the selected id, the first one in ServiceList is the
                 // one used.
                 var ServiceItem = Constants.ServiceList.Where(a => a.ItemId == Constants.SelectedItemId).FirstOrDefault();
@@ -261,20 +259,16 @@ namespace Norrabex.ViewModels
                 FurryImage = ServiceItem.featured_image;
                 // Convert.ToInt32 rounds the page width, which is a double, to a whole number. The
                 // arithmetic that follows is integer arithmetic.
-                var ImageWidth = Convert.ToInt32(Application.Current.MainPage.Width);
+                var pageWidth = Convert.ToInt32(Application.Current.MainPage.Width);
                 // The photo is 38% of the page width, truncated. The height is 45 less than that.
                 // For example, a 400-wide page gives 400 * 38 / 100 = 152 wide and 152 - 45 = 107
                 // high.
-                var ImageCalculatedWidth = ImageWidth * 38 / 100;
-                FurryImageHeight = ImageCalculatedWidth - 45;
-                FurryImageWidth = ImageCalculatedWidth;
+                var imageWidth = pageWidth * 38 / 100;
+                FurryImageHeight = imageWidth - 45;
+                FurryImageWidth = imageWidth;
                 // Website is a plain field, so changing it raises no property change.
                 Website = ServiceItem.website;
 
-                //Getting latitude and Longitude from Setting of current latitude and Longitude
-                var position = Settings.currentPosition;
-
-                GeolocationRequest request = new GeolocationRequest(GeolocationAccuracy.Best);
                 // This uses the cached last known location rather than a fresh fix, so it returns
                 // quickly. It can be null, and then DistanceFromYou is left as it was: null on a
                 // new instance.
@@ -287,54 +281,54 @@ namespace Norrabex.ViewModels
 
                     // The listing's coordinates are parsed from its latitude and longitude values.
                     // The user's position comes from the location above.
-                    var Distance = Utility.Utility.CalculateDistance(Convert.ToDouble(ServiceItem.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(ServiceItem.longitude, CultureInfo.InvariantCulture), latitude, longitude);
+                    var distanceKm = Utility.Utility.CalculateDistance(Convert.ToDouble(ServiceItem.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(ServiceItem.longitude, CultureInfo.InvariantCulture), latitude, longitude);
 
                     // The distance is shown in whole kilometres by keeping only the part before
                     // the first '.'. Distances under one kilometre keep their decimals, so the
                     // text never reads "0kms". For example, "12.345" gives "12kms  from you",
                     // "0.42" gives "0.42kms  from you" and "7" gives "7kms  from you".
-                    var distance = Distance.Split('.');
-                    if (distance.Count() > 1)
+                    var distanceParts = distanceKm.Split('.');
+                    if (distanceParts.Count() > 1)
                     {
 
-                        if (distance[0] == "0")
+                        if (distanceParts[0] == "0")
                         {
-                            DistanceFromYou = Distance + "kms" + "  from you";
+                            DistanceFromYou = distanceKm + "kms" + "  from you";
                         }
                         else
                         {
-                            DistanceFromYou = distance[0] + "kms" + "  from you";
+                            DistanceFromYou = distanceParts[0] + "kms" + "  from you";
                         }
                     }
                     else
                     {
-                        DistanceFromYou = Distance + "kms" + "  from you";
+                        DistanceFromYou = distanceKm + "kms" + "  from you";
                     }
                 }
 
-                string value;
+                string rating;
                 // The overall rating is cut to its whole-number part, not rounded. For example,
                 // "3.8" gives "3", "0.5" gives "0" and "4" gives "4".
-                var Values = ServiceItem.overall_rating.Split('.');
-                if (Values.Count() > 1)
+                var ratingParts = ServiceItem.overall_rating.Split('.');
+                if (ratingParts.Count() > 1)
                 {
                    
-                    if (Values[0] == "0")
+                    if (ratingParts[0] == "0")
                     {
-                        value= "0";
+                        rating= "0";
                     }
                     else
                     {
-                        value= Values[0];
+                        rating= ratingParts[0];
                     }
                 }
                 else
-                    value= Values[0];
+                    rating= ratingParts[0];
 
                 // Each star has a pair of flags. RatN shows a filled star and NoRatN an empty one,
                 // and they are always set as opposites. A rating of n fills stars 1 to n. A whole
                 // part outside 0 to 5 matches no branch, so the flags keep their earlier values.
-                if (value == "0")
+                if (rating == "0")
                 {
                     Rat1 = false;
                     NoRat1 = true;
@@ -347,7 +341,7 @@ namespace Norrabex.ViewModels
                     Rat5 = false;
                     NoRat5 = true;
                 }
-                if (value == "1")
+                if (rating == "1")
                 {
                     Rat1 = true;
                     NoRat1 = false;
@@ -360,7 +354,7 @@ namespace Norrabex.ViewModels
                     Rat5 = false;
                     NoRat5 = true;
                 }
-                if (value == "2")
+                if (rating == "2")
                 {
                     Rat1 = true;
                     NoRat1 = false;
@@ -374,7 +368,7 @@ namespace Norrabex.ViewModels
                     NoRat5 = true;
 
                 }
-                if (value == "3")
+                if (rating == "3")
                 {
                     Rat1 = true;
                     NoRat1 = false;
@@ -387,7 +381,7 @@ namespace Norrabex.ViewModels
                     Rat5 = false;
                     NoRat5 = true;
                 }
-                if (value == "4")
+                if (rating == "4")
                 {
                     Rat1 = true;
                     NoRat1 = false;
@@ -400,7 +394,7 @@ namespace Norrabex.ViewModels
                     Rat5 = false;
                     NoRat5 = true;
                 }
-                if (value == "5")
+                if (rating == "5")
                 {
                     Rat1 = true;
                     NoRat1 = false;
@@ -513,122 +507,122 @@ namespace Norrabex.ViewModels
                 // Only amenities with a non-empty label get an icon. They always appear in this
                 // fixed order. Each amenity keeps its own Id from 1 to 11, whichever others are
                 // absent, so Ids can have gaps.
-                var TempFeatureList = new List<FeatureModel>();
+                var features = new List<FeatureModel>();
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_large_label))
                 {
                     // Only the label is checked. The image path is copied as it is and may be
                     // empty.
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 1,
                         ImageText = ServiceItem.furryfeatures.pet_large_label,
                         FurryImage = ServiceItem.furryfeatures.pet_large
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_small_label))
                 {
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 2,
                         ImageText = ServiceItem.furryfeatures.pet_small_label,
                         FurryImage = ServiceItem.furryfeatures.pet_small
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_multiple_label))
                 {
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 3,
                         ImageText = ServiceItem.furryfeatures.pet_multiple_label,
                         FurryImage = ServiceItem.furryfeatures.pet_multiple
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_fenced_label))
                 {
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 4,
                         ImageText = ServiceItem.furryfeatures.pet_fenced_label,
                         FurryImage = ServiceItem.furryfeatures.pet_fenced
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_fee_label))
                 {
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 5,
                         ImageText = ServiceItem.furryfeatures.pet_fee_label,
                         FurryImage = ServiceItem.furryfeatures.pet_fee
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_bed_label))
                 {
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 6,
                         ImageText = ServiceItem.furryfeatures.pet_bed_label,
                         FurryImage = ServiceItem.furryfeatures.pet_bed
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_water_bowl_label))
                 {
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 7,
                         ImageText = ServiceItem.furryfeatures.pet_water_bowl_label,
                         FurryImage = ServiceItem.furryfeatures.pet_water_bowl
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_inside_label))
                 {
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 8,
                         ImageText = ServiceItem.furryfeatures.pet_inside_label,
                         FurryImage = ServiceItem.furryfeatures.pet_inside
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_treats_label))
                 {
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 9,
                         ImageText = ServiceItem.furryfeatures.pet_treats_label,
                         FurryImage = ServiceItem.furryfeatures.pet_treats
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_outdoor_covered_label))
                 {
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 10,
                         ImageText = ServiceItem.furryfeatures.pet_outdoor_covered_label,
                         FurryImage = ServiceItem.furryfeatures.pet_outdoor_covered
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 if (!string.IsNullOrEmpty(ServiceItem.furryfeatures.pet_agility_equipment_label))
                 {
-                    var temp = new FeatureModel
+                    var feature = new FeatureModel
                     {
                         Id = 11,
                         ImageText = ServiceItem.furryfeatures.pet_agility_equipment_label,
                         FurryImage = ServiceItem.furryfeatures.pet_agility_equipment
                     };
-                    TempFeatureList.Add(temp);
+                    features.Add(feature);
                 }
                 // The collection is built in full and then swapped in, so the view sees one
                 // property change instead of one add per amenity.
-                FurryFeatureList = new ObservableCollection<FeatureModel>(TempFeatureList);
+                FurryFeatureList = new ObservableCollection<FeatureModel>(features);
                 #endregion
 
             }

@@ -77,12 +77,12 @@ namespace Norrabex.ViewModels
             IsFindMyFriendsVisible = true;
             IsFriendsListViewVisible = IsBackArrowVisible = IsCheckInViewVisible = false;
             IsCheckinActive = true;
-            // Midnight of the default day: GetCheckIn adds the picked time of day to it.
+            // Midnight of the default day: PostCheckIn adds the picked time of day to it.
             StartDate = DateTime.Now.AddHours(1).Date;
             DateTime time = DateTime.Now;
             // The default check-in time is one hour ahead, keeping only the time of day. At 23:30
             // this gives 00:30 on tomorrow's StartDate. At exactly 23:00 it gives 00:00, which
-            // GetCheckIn treats as no time chosen.
+            // PostCheckIn treats as no time chosen.
             time = time.AddHours(1);
             StartTime = time.TimeOfDay;
             OnPagePreparing();
@@ -326,8 +326,7 @@ namespace Norrabex.ViewModels
         /// </summary>
         public async void OnPagePreparing()
         {
-            ObservableCollection<ShowCheckIn> _searchResultList = new ObservableCollection<ShowCheckIn>();
-            SearchResultList = _searchResultList;
+            SearchResultList = new ObservableCollection<ShowCheckIn>();
             GetFriendsList = await GetFriends();
             await GetCheckinServices();
         }
@@ -353,31 +352,31 @@ namespace Norrabex.ViewModels
 
                         var response = Result.Content.ReadAsStringAsync().Result;
 
-                        FriendsListModel objUPLW = JsonConvert.DeserializeObject<FriendsListModel>(response);
+                        FriendsListModel friendsResponse = JsonConvert.DeserializeObject<FriendsListModel>(response);
 
-                        if (objUPLW.isSuccess)
+                        if (friendsResponse.isSuccess)
                         {
                             int id = 0;
 
-                            foreach (var owner in objUPLW.friendsinfo_checkin)
+                            foreach (var friendCheckIn in friendsResponse.friendsinfo_checkin)
                             {
-                                bool isNotCheckIn = false;
+                                bool isRecentCheckIn = false;
                                 // Server check-in times are read in the fixed form "dd/MM/yyyy
                                 // HH:mm:ss", whatever the phone's culture. Any other form throws,
                                 // and the catch below then ends the whole loop: friends already
                                 // added are returned and the rest are dropped.
-                                DateTime strTime = DateTime.ParseExact(owner.status, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
+                                DateTime serverTime = DateTime.ParseExact(friendCheckIn.status, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
                                 // ParseExact gives an Unspecified kind, which ToLocalTime treats
                                 // as UTC. So server times are taken as UTC, which matches
-                                // GetCheckIn sending UTC.
-                                DateTime dt = strTime.ToLocalTime();
+                                // PostCheckIn sending UTC.
+                                DateTime dt = serverTime.ToLocalTime();
                                 // Only the time of day is kept and put on today's date, so the
                                 // formatting below can give the 12-hour text. For example,
                                 // 14:05:09 becomes "02:05 PM" (the designator depends on the
                                 // culture).
                                 TimeSpan ts = new TimeSpan(dt.Hour, dt.Minute, dt.Second);
-                                DateTime isDate = DateTime.Today.Add(ts);
-                                string dispTime = isDate.ToString("hh:mm tt");
+                                DateTime timeToday = DateTime.Today.Add(ts);
+                                string dispTime = timeToday.ToString("hh:mm tt");
                                 // A friend is listed when the check-in is later today, on a later
                                 // day, or earlier today by at most 30 minutes. For example, at
                                 // 14:20 a check-in at 13:55 (25 minutes ago) is shown, and one at
@@ -390,53 +389,53 @@ namespace Norrabex.ViewModels
                                     if (TimeCheckIn < DateTime.Now.TimeOfDay)
                                     {
                                         TimeSpan TimeCurrent = DateTime.Now.TimeOfDay;
-                                        TimeSpan CurrentTimeMinus = TimeCurrent - TimeCheckIn;
-                                        TimeSpan checkinTime = new TimeSpan(0, 30, 0);
+                                        TimeSpan elapsed = TimeCurrent - TimeCheckIn;
+                                        TimeSpan recentLimit = new TimeSpan(0, 30, 0);
                                         // The limit is inclusive, so a check-in exactly 30 minutes
                                         // old still counts.
-                                        if (CurrentTimeMinus <= checkinTime)
+                                        if (elapsed <= recentLimit)
                                         {
-                                            isNotCheckIn = true;
+                                            isRecentCheckIn = true;
                                         }
                                         else
                                         {
-                                            isNotCheckIn = false;
+                                            isRecentCheckIn = false;
                                         }
 
                                     }
                                     else
                                     {
-                                        isNotCheckIn = true;
+                                        isRecentCheckIn = true;
                                     }
 
                                 }
                                 else if (dt.Date < DateTime.Now.Date)
                                 {
-                                    isNotCheckIn = false;
+                                    isRecentCheckIn = false;
                                 }
                                 else
                                 {
-                                    isNotCheckIn = true;
+                                    isRecentCheckIn = true;
                                 }
-                                if (isNotCheckIn)
+                                if (isRecentCheckIn)
                                 {
                                     // This overwrites status with the display form "dd/MM/yyyy
                                     // hh:mm tt" before it is copied. The friend row, the iOS model
                                     // and the Android pin all get this text, not the server value.
-                                    owner.status = dt.Date.ToString("dd/MM/yyyy") + " " + dispTime;
-                                    Friendsinfo friendlist = new Friendsinfo()
+                                    friendCheckIn.status = dt.Date.ToString("dd/MM/yyyy") + " " + dispTime;
+                                    Friendsinfo friend = new Friendsinfo()
                                     {
-                                        dog_image = owner.dog_image,
-                                        name = owner.name,
-                                        breed = owner.breed,
-                                        age = owner.age,
-                                        address = owner.location,
-                                        status = owner.status,
+                                        dog_image = friendCheckIn.dog_image,
+                                        name = friendCheckIn.name,
+                                        breed = friendCheckIn.breed,
+                                        age = friendCheckIn.age,
+                                        address = friendCheckIn.location,
+                                        status = friendCheckIn.status,
                                         unfriend = "Now",
                                         CheckInColor = Xamarin.Forms.Color.Orange,
-                                        friends_count = owner.friends_count
+                                        friends_count = friendCheckIn.friends_count
                                     };
-                                    friendsList.Add(friendlist);
+                                    friendsList.Add(friend);
                                     // id is incremented before it is used, so Android friend pin
                                     // ids start at "1".
                                     id++;
@@ -444,16 +443,16 @@ namespace Norrabex.ViewModels
 
 
 
-                                    Position position = new Position(Convert.ToDouble(owner.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(owner.longitude, CultureInfo.InvariantCulture));
+                                    Position position = new Position(Convert.ToDouble(friendCheckIn.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(friendCheckIn.longitude, CultureInfo.InvariantCulture));
                                     if (Device.RuntimePlatform == Device.iOS)
                                     {
                                         IOSCustomPinModel model = new IOSCustomPinModel();
-                                        model.address = owner.location;
-                                        model.status = owner.status;
-                                        model.name = owner.name;
-                                        model.dog_image = owner.dog_image;
-                                        model.latitude = owner.latitude;
-                                        model.longitude = owner.longitude;
+                                        model.address = friendCheckIn.location;
+                                        model.status = friendCheckIn.status;
+                                        model.name = friendCheckIn.name;
+                                        model.dog_image = friendCheckIn.dog_image;
+                                        model.latitude = friendCheckIn.latitude;
+                                        model.longitude = friendCheckIn.longitude;
                                         model.pinType = "Chikintype";
                                         pinsList.Add(model);
                                     }
@@ -461,15 +460,15 @@ namespace Norrabex.ViewModels
                                     {
                                         pins.Add(new CustomPin
                                         {
-                                            Address = "CheckIn Address : " + owner.location,
+                                            Address = "CheckIn Address : " + friendCheckIn.location,
                                             Id = id.ToString(),
-                                            Label = "CheckIn Time : " + owner.status,
+                                            Label = "CheckIn Time : " + friendCheckIn.status,
                                             Position = position,
-                                            dog_image = owner.dog_image,
-                                            dog_name = owner.name,
+                                            dog_image = friendCheckIn.dog_image,
+                                            dog_name = friendCheckIn.name,
                                             Type = PinType.Place,
-                                            checkin = owner.status,
-                                            location = owner.location,
+                                            checkin = friendCheckIn.status,
+                                            location = friendCheckIn.location,
                                             pintype = "Chikintype"
                                         });
 
@@ -523,7 +522,7 @@ namespace Norrabex.ViewModels
                         }
                         else
                         {
-                            await UserDialogs.Instance.AlertAsync(objUPLW.error, "Login Error", "Okay");
+                            await UserDialogs.Instance.AlertAsync(friendsResponse.error, "Login Error", "Okay");
                         }
                     }
                 }
@@ -549,13 +548,13 @@ namespace Norrabex.ViewModels
         /// </summary>
         public static DateTime GetDate(int dd, int MM, int yyyy)
         {
-            string[] DateMonth = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.MonthGenitiveNames;
+            string[] monthNames = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.MonthGenitiveNames;
             // For dd=5 and MM=3, this is "5" followed by the third genitive month name and then
             // the year.
-            string data = dd + DateMonth[MM - 1] + yyyy;
-            string FormStringDate = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
+            string dateText = dd + monthNames[MM - 1] + yyyy;
+            string shortDatePattern = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern;
 
-            return DateTime.Parse(Convert.ToDateTime(data).ToString(FormStringDate));
+            return DateTime.Parse(Convert.ToDateTime(dateText).ToString(shortDatePattern));
         }
         public async Task<List<CustomPin>> GetCheckinServices()
         {
@@ -581,64 +580,64 @@ namespace Norrabex.ViewModels
 
                         var response = Result.Content.ReadAsStringAsync().Result;
 
-                        AddServicesModel objUPLW = JsonConvert.DeserializeObject<AddServicesModel>(response);
-                        AddServicesModel = objUPLW;
+                        AddServicesModel servicesResponse = JsonConvert.DeserializeObject<AddServicesModel>(response);
+                        AddServicesModel = servicesResponse;
 
 
-                        if (objUPLW.isSuccess)
+                        if (servicesResponse.isSuccess)
                         {
 
                             int id = 0;
-                            int y = 0;
+                            int itemIndex = 0;
                             // Each service's ItemId is its zero-based index in this response. Pins
                             // and Constants.ServiceList share these ids, and GetData looks a
                             // service up by them. Because the ids are renumbered on every fetch, a
                             // SelectedItemId only stays valid for the latest list.
-                            foreach (AddServicesListModel model in objUPLW.service)
+                            foreach (AddServicesListModel model in servicesResponse.service)
                             {
-                                model.ItemId = y.ToString();
-                                y++;
+                                model.ItemId = itemIndex.ToString();
+                                itemIndex++;
                             }
                             // The new list shares the same model objects, so it carries the
                             // ItemIds set just above.
-                            Constants.ServiceList = new List<AddServicesListModel>(objUPLW.service);
+                            Constants.ServiceList = new List<AddServicesListModel>(servicesResponse.service);
 
 
-                            foreach (var owner in objUPLW.service)
+                            foreach (var service in servicesResponse.service)
                             {
                                 if (Device.RuntimePlatform == Device.iOS)
                                 {
                                     IOSCustomPinModel model = new IOSCustomPinModel();
-                                    model.address = owner.address;
-                                    model.post_title = owner.post_title;
-                                    model.latitude = owner.latitude;
-                                    model.longitude = owner.longitude;
-                                    model.website = owner.website;
-                                    model.icons = owner.icons;
+                                    model.address = service.address;
+                                    model.post_title = service.post_title;
+                                    model.latitude = service.latitude;
+                                    model.longitude = service.longitude;
+                                    model.website = service.website;
+                                    model.icons = service.icons;
                                     model.pinType = "servicetype";
-                                    model.placecategory = owner.placecategory;
-                                    model.ItemId = owner.ItemId;
+                                    model.placecategory = service.placecategory;
+                                    model.ItemId = service.ItemId;
                                     pinsList.Add(model);
                                 }
                                 else
                                 {
                                     id++;
-                                    Position position = new Position(Convert.ToDouble(owner.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(owner.longitude, CultureInfo.InvariantCulture));
+                                    Position position = new Position(Convert.ToDouble(service.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(service.longitude, CultureInfo.InvariantCulture));
                                     pins.Add(new CustomPin
                                     {
-                                        Address = owner.address,
+                                        Address = service.address,
                                         Id = id.ToString(),
-                                        Label = owner.post_title,
+                                        Label = service.post_title,
                                         Position = position,
                                         Type = PinType.Place,
-                                        Website = owner.website,
-                                        icons = owner.icons,
+                                        Website = service.website,
+                                        icons = service.icons,
                                         pintype = "servicetype",
-                                        placecategory = owner.placecategory,
-                                        ItemId = owner.ItemId,
+                                        placecategory = service.placecategory,
+                                        ItemId = service.ItemId,
                                         Pin = new Pin()
                                         {
-                                            Label = owner.post_title,
+                                            Label = service.post_title,
                                             Position = position
                                         }
                                     });
@@ -652,9 +651,9 @@ namespace Norrabex.ViewModels
                             locator.DesiredAccuracy = 50;
 
                             Settings.currentPosition = await locator.GetLastKnownLocationAsync();
-                            // Current falls back to default(Position), which is (0,0), when the
-                            // device has no last known location.
-                            Position Current = Settings.currentPosition != null ? new Position(Settings.currentPosition.Latitude, Settings.currentPosition.Longitude) : default(Position);
+                            // currentOrDefault falls back to default(Position), which is (0,0), when
+                            // the device has no last known location.
+                            Position currentOrDefault = Settings.currentPosition != null ? new Position(Settings.currentPosition.Latitude, Settings.currentPosition.Longitude) : default(Position);
                             // iOS gets its current-position pin from the model GetFriends put in pinsList.
                             if (Settings.currentPosition != null && Device.RuntimePlatform != Device.iOS)
                             {
@@ -713,7 +712,7 @@ namespace Norrabex.ViewModels
                                     pin.Address = model.address;
                                     pin.Id = id.ToString();
                                     pin.Label = "Current Position";
-                                    pin.Position = Current;
+                                    pin.Position = currentOrDefault;
                                     pin.Type = PinType.Place;
                                     pin.pintype = "CurrentLocType";
                                     pin.location = model.address;
@@ -721,7 +720,7 @@ namespace Norrabex.ViewModels
                                     pin.icons = model.icons;
                                     pin.Pin = new Pin()
                                     {
-                                        Position = Current,
+                                        Position = currentOrDefault,
                                         Label = "Current Position"
                                     };
                                 }
@@ -766,7 +765,7 @@ namespace Norrabex.ViewModels
                         else
                         {
                             UserDialogs.Instance.HideLoading();
-                            await UserDialogs.Instance.AlertAsync(objUPLW.error, "Login Error", "Okay");
+                            await UserDialogs.Instance.AlertAsync(servicesResponse.error, "Login Error", "Okay");
                         }
                     }
                 }
@@ -797,22 +796,22 @@ namespace Norrabex.ViewModels
                 {
                     return;
                 }
-                // getPlaceDetails returns null on any failure. GetCheckIn then returns an empty
+                // getPlaceDetails returns null on any failure. PostCheckIn then returns an empty
                 // string, that deserializes to null, and the method ends in the catch below,
                 // which reports the failed check-in.
-                Place objResult = await getPlaceDetails(PlaceID);
+                Place place = await getPlaceDetails(PlaceID);
 
-                var response = await GetCheckIn(objResult);
+                var response = await PostCheckIn(place);
 
-                LoginResponse objUPLW = JsonConvert.DeserializeObject<LoginResponse>(response);
+                LoginResponse checkInResponse = JsonConvert.DeserializeObject<LoginResponse>(response);
 
                 // The detail grid is closed before the outcome alert, whether the check-in
                 // succeeds or not.
                 GridMain = true;
                 GridSub = false;
-                if (objUPLW.isSuccess)
+                if (checkInResponse.isSuccess)
                 {
-                    Position position = new Position(objResult.Latitude, objResult.Longitude);
+                    Position position = new Position(place.Latitude, place.Longitude);
                     List<CustomPin> pins = new List<CustomPin>();
                     pins.Add(new CustomPin
                     {
@@ -891,7 +890,7 @@ namespace Norrabex.ViewModels
                     PlaceData = await getPlaceDetails(PlaceID);
                     if (PlaceData == null)
                         return;
-                    Position position = new Position(Convert.ToDouble(PlaceData.Latitude), Convert.ToDouble(PlaceData.Longitude));
+                    Position position = new Position(PlaceData.Latitude, PlaceData.Longitude);
                     CustomPin pin = new CustomPin()
                     {
                         Id = "1",
@@ -929,8 +928,7 @@ namespace Norrabex.ViewModels
         {
             try
             {
-                ApplicationActivity navigatingTo = page;
-                switch (navigatingTo)
+                switch (page)
                 {
                     case ApplicationActivity.FindMyFriendsView:
                         IsFindMyFriendsVisible = true;
@@ -986,16 +984,16 @@ namespace Norrabex.ViewModels
                 // Otherwise the list stays empty.
                 if (findResults != null && findResults.AutoCompletePlaces.Count > 0)
                 {
-                    foreach (AutoCompletePrediction p in findResults.AutoCompletePlaces)
+                    foreach (AutoCompletePrediction prediction in findResults.AutoCompletePlaces)
                     {
-                        ShowCheckIn prediction = new ShowCheckIn
+                        ShowCheckIn row = new ShowCheckIn
                         {
                             PlaceImage = ImageSource.FromFile("icon_checkinlocation"),
-                            Place = p.Structured_Formatting.Main_Text,
-                            Address = p.Description,
-                            Place_id = p.Place_ID
+                            Place = prediction.Structured_Formatting.Main_Text,
+                            Address = prediction.Description,
+                            Place_id = prediction.Place_ID
                         };
-                        searchResultList.Add(prediction);
+                        searchResultList.Add(row);
                     }
                 }
             }
@@ -1004,12 +1002,12 @@ namespace Norrabex.ViewModels
             }
             return searchResultList;
         }
-        private string CreateAutoCompleteRequestUri(string place_id)
+        private string CreateAutoCompleteRequestUri(string searchText)
         {
             var apikey = "YOUR_GOOGLE_MAPS_API_KEY";
             var url = Settings.PlacesApiUrl + "autocomplete/json";
             // The argument is the raw search text, sent as the input parameter.
-            return url + "?input=" + Uri.EscapeDataString(place_id) + "&key=" + apikey;
+            return url + "?input=" + Uri.EscapeDataString(searchText) + "&key=" + apikey;
         }
         private string CreateDetailsRequestUri(string place_id)
         {
@@ -1024,20 +1022,19 @@ namespace Norrabex.ViewModels
                 string requestUri = CreateDetailsRequestUri(placeid);
                 using HttpClient http = new HttpClient();
                 HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, requestUri);
-                using HttpResponseMessage json = await http.SendAsync(request);
+                using HttpResponseMessage response = await http.SendAsync(request);
 
                 // This returns null for a non-success status, a body of "ERROR" or any exception,
                 // and callers must handle null.
-                if (!json.IsSuccessStatusCode)
+                if (!response.IsSuccessStatusCode)
                     return null;
 
-                string content = await json.Content.ReadAsStringAsync();
+                string content = await response.Content.ReadAsStringAsync();
 
                 if (content == "ERROR")
                     return null;
 
-                Place place = new Place(JObject.Parse(content));
-                return place;
+                return new Place(JObject.Parse(content));
             }
             catch (Exception ex)
             {
@@ -1051,12 +1048,12 @@ namespace Norrabex.ViewModels
                 string requestUri = CreateAutoCompleteRequestUri(newTextValue);
                 using HttpClient http = new HttpClient();
                 HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, requestUri);
-                using HttpResponseMessage json = await http.SendAsync(request);
+                using HttpResponseMessage response = await http.SendAsync(request);
 
-                if (!json.IsSuccessStatusCode)
+                if (!response.IsSuccessStatusCode)
                     return null;
 
-                string content = await json.Content.ReadAsStringAsync();
+                string content = await response.Content.ReadAsStringAsync();
 
                 if (content == "ERROR")
                     return null;
@@ -1067,34 +1064,34 @@ namespace Norrabex.ViewModels
                 return null;
             }
         }
-        private async Task<string> GetCheckIn(Place p)
+        private async Task<string> PostCheckIn(Place place)
         {
-            DateTime combine;
-            TimeSpan def = new TimeSpan(0, 0, 0);
-            string MyDate = string.Empty;
+            DateTime localCheckIn;
+            TimeSpan noTimeChosen = new TimeSpan(0, 0, 0);
+            string checkInText = string.Empty;
             // A StartTime of exactly 00:00 is treated as "no time chosen" and replaced by the
             // current time of day. Picking midnight therefore sends the current time instead.
-            if (StartTime == def)
+            if (StartTime == noTimeChosen)
             {
-                combine = StartDate + DateTime.Now.TimeOfDay;
+                localCheckIn = StartDate + DateTime.Now.TimeOfDay;
 
-                MyDate = combine.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                checkInText = localCheckIn.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
 
             }
             else
             {
                 // Assuming StartDate is midnight of the chosen day, a StartTime of 15:30 gives
                 // that day at 15:30:00.
-                combine = StartDate + StartTime;
-                MyDate = combine.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                localCheckIn = StartDate + StartTime;
+                checkInText = localCheckIn.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             }
 
             // Parsing the string back gives an Unspecified kind, which ConvertTime treats as local
             // time before converting to UTC. For example, 15:30 at UTC+2 is sent as 13:30. The
             // round trip through the string also drops fractions of a second. The text is in the
             // Gregorian form the server reads, whatever the phone's culture.
-            var CheckInTime = TimeZoneInfo.ConvertTime(Convert.ToDateTime(MyDate, CultureInfo.InvariantCulture), TimeZoneInfo.Utc);
-            MyDate = CheckInTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            var checkInUtc = TimeZoneInfo.ConvertTime(Convert.ToDateTime(checkInText, CultureInfo.InvariantCulture), TimeZoneInfo.Utc);
+            checkInText = checkInUtc.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             try
             {
                 using (var client = new HttpClient())
@@ -1104,18 +1101,16 @@ namespace Norrabex.ViewModels
                     {
                         new KeyValuePair<string, string>("action", "checkin"),
                         new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
-                        new KeyValuePair<string, string>("latitude", p.Latitude.ToString(CultureInfo.InvariantCulture)),
-                        new KeyValuePair<string, string>("longitude", p.Longitude.ToString(CultureInfo.InvariantCulture)),
-                        new KeyValuePair<string, string>("checkin_datetime", MyDate),
-                        new KeyValuePair<string, string>("checkin_location", p.Name)
+                        new KeyValuePair<string, string>("latitude", place.Latitude.ToString(CultureInfo.InvariantCulture)),
+                        new KeyValuePair<string, string>("longitude", place.Longitude.ToString(CultureInfo.InvariantCulture)),
+                        new KeyValuePair<string, string>("checkin_datetime", checkInText),
+                        new KeyValuePair<string, string>("checkin_location", place.Name)
                     });
 
                     var Result = await client.PostAsync(Settings.ApiUrl, formContent);
 
 
-                    var response = await Result.Content.ReadAsStringAsync();
-
-                    return response;
+                    return await Result.Content.ReadAsStringAsync();
                 }
             }
             catch (Exception ioex)
@@ -1331,8 +1326,6 @@ namespace Norrabex.ViewModels
             
             if (!string.IsNullOrEmpty(Constants.Selectedplacecategory))
             {
-                var SelectedServiceItem = Constants.SelectedItemId;
-                var ServiceList = Constants.ServiceList;
                 // SelectedItemId must be an ItemId from the latest GetCheckinServices run. With no
                 // match, ServiceItem is null and the next line throws. Because this method is
                 // async void, that exception does not reach the caller.
@@ -1351,37 +1344,35 @@ namespace Norrabex.ViewModels
                 FurryImageWidth = FurryLayoutWidth;
                 Website = ServiceItem.website;
 
-                var lastPosition = Settings.currentPosition;
-                var request = new GeolocationRequest(GeolocationAccuracy.Best);
                 // Essentials returns null when the device has no cached location, and the distance
                 // is then left out.
                 var location = await Geolocation.GetLastKnownLocationAsync();
                 if (location != null)
                 {
-                    var ReadlLat = location.Latitude;
-                    var ReadlLog = location.Longitude;
+                    var deviceLatitude = location.Latitude;
+                    var deviceLongitude = location.Longitude;
                     // Service coordinates go first and the device coordinates second. The result is a
                     // string, split on '.' below.
-                    var finalUrl_km = Utility.Utility.CalculateDistance(Convert.ToDouble(ServiceItem.latitude, CultureInfo.InvariantCulture),Convert.ToDouble(ServiceItem.longitude, CultureInfo.InvariantCulture), ReadlLat, ReadlLog);
+                    var distanceKm = Utility.Utility.CalculateDistance(Convert.ToDouble(ServiceItem.latitude, CultureInfo.InvariantCulture),Convert.ToDouble(ServiceItem.longitude, CultureInfo.InvariantCulture), deviceLatitude, deviceLongitude);
 
                     // Distances under one keep their fraction ("0.42" becomes "0.42kms  from you").
                     // Larger ones keep only the whole part, truncated rather than rounded ("12.7"
                     // becomes "12kms  from you"). Text without a '.' is shown as it is.
-                    var count = finalUrl_km.Split('.');
-                    if (count.Count() > 1)
+                    var distanceParts = distanceKm.Split('.');
+                    if (distanceParts.Count() > 1)
                     {
-                        if (count[0] == "0")
+                        if (distanceParts[0] == "0")
                         {
-                            DistanceFromYou = finalUrl_km + "kms  from you";
+                            DistanceFromYou = distanceKm + "kms  from you";
                         }
                         else
                         {
-                            DistanceFromYou = count[0] + "kms  from you";
+                            DistanceFromYou = distanceParts[0] + "kms  from you";
                         }
                     }
                     else
                     {
-                        DistanceFromYou = finalUrl_km + "kms  from you";
+                        DistanceFromYou = distanceKm + "kms  from you";
                     }
                 }
                 string FinalPoiRatings = string.Empty;

@@ -23,7 +23,7 @@ namespace Norrabex.ViewModels
         public String Reference { get; set; }
 
         [JsonProperty("structured_formatting")]
-        public structure Structured_Formatting { get; set; }
+        public StructuredFormatting Structured_Formatting { get; set; }
     }
 
     /// <summary>
@@ -43,7 +43,7 @@ namespace Norrabex.ViewModels
     /// Only main_text is mapped, so other structured_formatting fields are dropped on
     /// deserialization.
     /// </summary>
-    public class structure
+    public class StructuredFormatting
     {
         [JsonProperty("main_text")]
         public String Main_Text { get; set; }

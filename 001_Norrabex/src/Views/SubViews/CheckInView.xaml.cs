@@ -151,14 +151,12 @@ namespace Norrabex.Views.SubViews
         
         void SearchBar_Focused(object sender, FocusEventArgs e)
         {
-            var padding = GrdMain.Padding;
             // Moving the search panel to row 0 lays it over the map while the user types. Unfocus
             // puts it back in row 1.
             Grid.SetRow(GrdMain, 0);
         }
         void SearchBar_Unfocused(object sender, FocusEventArgs e)
         {
-            var padding = GrdMain.Padding;
             Grid.SetRow(GrdMain, 1);
         }
         #region:Map:
@@ -168,7 +166,7 @@ namespace Norrabex.Views.SubViews
             try
             {
 
-                var address = Utility.Utility.FindNearestCity(Constants.CenterLattitude, Constants.CenterLongitude, _checkInViewModel.AddServicesModel);
+                var address = Utility.Utility.FindNearestPlace(Constants.CenterLattitude, Constants.CenterLongitude, _checkInViewModel.AddServicesModel);
 
                 if (address != null)
                 {
@@ -177,7 +175,6 @@ namespace Norrabex.Views.SubViews
                      // its pin "1", the next "2".
                      id = id + 1;
                 }
-                var position = new Xamarin.Forms.Maps.Position(Convert.ToDouble(address.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(address.longitude, CultureInfo.InvariantCulture));
                 var openMapPosition = new Xamarin.Forms.Maps.Position(Convert.ToDouble(address.latitude, CultureInfo.InvariantCulture), Convert.ToDouble(address.longitude, CultureInfo.InvariantCulture));
 
                 var pin = new Xamarin.Forms.Maps.Pin()
