@@ -161,23 +161,20 @@ namespace Norrabex.ViewModels
 
                 byte[] ImageByteData;
 
-                // Android resizes to a fixed 500 by 500, while other platforms use the sizes in
-                // Constants.
+                // Every platform resizes to the post image size in Constants, 500 by 500.
                 if (Device.OS == TargetPlatform.Android)
                 {
-                    var MediaService = DependencyService.Get<IMediaService>();
-                    var passedbyte = await DependencyService.Get<IMediaService>().GetMediaInBytes(file.Path);
+                    var mediaService = DependencyService.Get<IMediaService>();
+                    var imageBytes = await DependencyService.Get<IMediaService>().GetMediaInBytes(file.Path);
 
-                    var Resize = await MediaService.ResizeImage(passedbyte, 500, 500);
-                    ImageByteData = Resize;
+                    ImageByteData = await mediaService.ResizeImage(imageBytes, Constants.PostImageWidth, Constants.PostImageHeight);
                 }
                 else
                 {
-                    var RetrivedByte = DependencyService.Get<IMediaService>();
-                    var passedbyte = await DependencyService.Get<IMediaService>().GetMediaInBytes(file.Path);
+                    var mediaService = DependencyService.Get<IMediaService>();
+                    var imageBytes = await DependencyService.Get<IMediaService>().GetMediaInBytes(file.Path);
 
-                    var Resize = await RetrivedByte.ResizeImage(passedbyte, Constants.PostImageWidth, Constants.PostImageHeight);
-                    ImageByteData = Resize;
+                    ImageByteData = await mediaService.ResizeImage(imageBytes, Constants.PostImageWidth, Constants.PostImageHeight);
                 }
 
                 // The same bytes feed both the upload string and the preview, so what is shown
@@ -250,15 +247,15 @@ namespace Norrabex.ViewModels
                         // Blocks on .Result inside an async method; the read still finishes
                         // because the response has already arrived.
                         var data = response.Content.ReadAsStringAsync().Result;
-                        LoginResponse loginResponse = JsonConvert.DeserializeObject<LoginResponse>(data);
+                        LoginResponse postResponse = JsonConvert.DeserializeObject<LoginResponse>(data);
 
                         // The create-post reply is read with the login response shape, using its
                         // isSuccess and error fields.
-                        if (loginResponse.isSuccess == true)
+                        if (postResponse.isSuccess == true)
                         {
                             UserDialogs.Instance.HideLoading();
 
-                            var AlertConfig = new AlertConfig
+                            var alertConfig = new AlertConfig
                             {
                                 Title = "Post Added",
                                 Message = "You posted a new update.",
@@ -282,12 +279,12 @@ namespace Norrabex.ViewModels
                                 }
                             };
 
-                            UserDialogs.Instance.Alert(AlertConfig);
+                            UserDialogs.Instance.Alert(alertConfig);
                         }
                         else
                         {
                             UserDialogs.Instance.HideLoading();
-                            await UserDialogs.Instance.AlertAsync(loginResponse.error, "Login Error", "Okay");
+                            await UserDialogs.Instance.AlertAsync(postResponse.error, "Login Error", "Okay");
                         }
                     }
                 }

@@ -35,7 +35,7 @@ namespace Norrabex.ViewModels
         public void OnPagePreparing()
         {
             //DummyData
-            ObservableCollection<ShowFriends> _asset = new ObservableCollection<ShowFriends>
+            ObservableCollection<ShowFriends> sampleFriends = new ObservableCollection<ShowFriends>
             {
                 new ShowFriends {ProfileImage= "friend1", Name="LILY", Breed="Cavoodle", Age="0 yr, 8 mnths", Place="Marks Park", Time="5 mins ago", CheckIn="NOW", CheckInColor=Color.FromHex("#17AFC8") },
                 new ShowFriends {ProfileImage= "friend2", Name="JESSIE", Breed="Labrador", Age="0 yr, 6 mnths", Place="Marks Park", Time="20 mins ago", CheckIn="NOW", CheckInColor=Color.FromHex("#17AFC8") },
@@ -46,7 +46,7 @@ namespace Norrabex.ViewModels
             };
 
             // Assigned through the property so the bound view is told the list changed.
-            GetFriendsList = _asset;
+            GetFriendsList = sampleFriends;
         }
     }
 }

@@ -306,7 +306,7 @@ namespace Norrabex.ViewModels
             // The first entry, "Name", sits at the top of the picker like the other pickers' first
             // entries. GetSearchFriends does not treat it as empty, so choosing it sends "Name" as
             // the dog name.
-            var n = new List<string>
+            Name = new List<string>
             {
                 "Name",
                 "Buddy Walker",
@@ -326,8 +326,6 @@ namespace Norrabex.ViewModels
                 "Shinki",
                 "Miku"
             };
-
-            Name = n;
         }
         /// <summary>
         /// Loads friends first, then requests, one after the other, so the second request starts
@@ -471,7 +469,7 @@ namespace Norrabex.ViewModels
         /// </summary>
         private async Task<ObservableCollection<FriendRequestsinfo>> GetFriendRequestsList()
         {
-            ObservableCollection<FriendRequestsinfo> friendsList = new ObservableCollection<FriendRequestsinfo>();
+            ObservableCollection<FriendRequestsinfo> friendRequestsList = new ObservableCollection<FriendRequestsinfo>();
             try
             {
                 if (CrossConnectivity.Current.IsConnected)
@@ -494,7 +492,7 @@ namespace Norrabex.ViewModels
                                 // New instances are made here. Accept and Reject later remove the
                                 // exact object passed as the command parameter, which must be one
                                 // of these instances.
-                                friendsList.Add(new FriendRequestsinfo
+                                friendRequestsList.Add(new FriendRequestsinfo
                                 {
                                     dog_image = item.dog_image,
                                     name = item.name,
@@ -523,7 +521,7 @@ namespace Norrabex.ViewModels
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
 
-            return friendsList;
+            return friendRequestsList;
 
         }
         /// <summary>
@@ -547,16 +545,16 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                     });
 
-                        var response2 = await client.PostAsync(Settings.ApiUrl, content);
-                        var responseJson = response2.Content.ReadAsStringAsync().Result;
-                        FriendsMessageModel obj_response_result = JsonConvert.DeserializeObject<FriendsMessageModel>(responseJson);
-                        if (obj_response_result.isSuccess)
+                        var response = await client.PostAsync(Settings.ApiUrl, content);
+                        var responseJson = response.Content.ReadAsStringAsync().Result;
+                        FriendsMessageModel messagesResponse = JsonConvert.DeserializeObject<FriendsMessageModel>(responseJson);
+                        if (messagesResponse.isSuccess)
                         {
                             // A successful reply may carry no rooms. In that case the result stays
                             // empty instead of failing in the loop.
-                            if (obj_response_result.service!=null)
+                            if (messagesResponse.service!=null)
                             {
-                                foreach (service item in obj_response_result.service.ToList())
+                                foreach (service item in messagesResponse.service.ToList())
                                 {
                                     // Rooms without a dog picture fall back to the bundled default
                                     // image, so the list always has an image source.
@@ -573,7 +571,7 @@ namespace Norrabex.ViewModels
                         else
                         {
                             UserDialogs.Instance.HideLoading();
-                            await UserDialogs.Instance.AlertAsync(obj_response_result.error, "Login Error", "Okay");
+                            await UserDialogs.Instance.AlertAsync(messagesResponse.error, "Login Error", "Okay");
                         }
                     }
                 }
@@ -692,14 +690,14 @@ namespace Norrabex.ViewModels
         /// </summary>
         private async Task<ObservableCollection<Friends>> GetSearchFriends()
         {
-            int agefetch = 0;
+            int ageIndex = 0;
             // Scans the whole list without stopping, so the last match wins. With no match
-            // agefetch stays 0, the index of "All". For example, "3-4 years" gives 4.
+            // ageIndex stays 0, the index of "All". For example, "3-4 years" gives 4.
             for (int i = 0; i < ageList.Count; i++)
             {
                 if (ageList[i].Equals(SelectedAge))
                 {
-                    agefetch = i;
+                    ageIndex = i;
                 }
             }
             string name = SelectedName == null ? string.Empty : SelectedName;
@@ -724,9 +722,9 @@ namespace Norrabex.ViewModels
             {
                 council = "All";
             }
-            // agefetch is never negative, so age is always the index as text at this point. The
+            // ageIndex is never negative, so age is always the index as text at this point. The
             // next check replaces it with "Age" for no selection or "All".
-            string age= agefetch < 0 ? string.Empty : agefetch.ToString();
+            string age= ageIndex < 0 ? string.Empty : ageIndex.ToString();
             if ((SelectedAge == null)||(SelectedAge=="All"))
             {
                 age = "Age";
@@ -822,16 +820,16 @@ namespace Norrabex.ViewModels
                     {
                         using (HttpClient client = new HttpClient())
                         {
-                            var loginContent = new FormUrlEncodedContent(new[]
+                            var content = new FormUrlEncodedContent(new[]
                             {
                              new KeyValuePair<string, string>("action", "remove_friend"),
                              new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                              new KeyValuePair<string, string>("friend_user_id", model.friends_user_id),
                            });
-                            var loginResponse = await client.PostAsync(Settings.ApiUrl, loginContent);
-                            var loginResponseJson = loginResponse.Content.ReadAsStringAsync().Result;
-                            LoginResponse loginResult = JsonConvert.DeserializeObject<LoginResponse>(loginResponseJson);
-                            if (loginResult.isSuccess)
+                            var response = await client.PostAsync(Settings.ApiUrl, content);
+                            var responseJson = response.Content.ReadAsStringAsync().Result;
+                            LoginResponse result = JsonConvert.DeserializeObject<LoginResponse>(responseJson);
+                            if (result.isSuccess)
                             {
                                 await UserDialogs.Instance.AlertAsync("Friend removed", "Friend Remove Success", "Okay");
                                 // Single matches by friends_user_id rather than by reference. It
@@ -867,16 +865,16 @@ namespace Norrabex.ViewModels
                     Friends model = obj as Friends;
                     using (HttpClient client = new HttpClient())
                     {
-                        var loginContent = new FormUrlEncodedContent(new[]
+                        var content = new FormUrlEncodedContent(new[]
                         {
                          new KeyValuePair<string, string>("action", "add_friend"),
                          new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                          new KeyValuePair<string, string>("friend_user_id", model.user_id),
                       });
-                        var loginResponse = await client.PostAsync(Settings.ApiUrl, loginContent);
-                        var loginResponseJson = loginResponse.Content.ReadAsStringAsync().Result;
-                        LoginResponse loginResult = JsonConvert.DeserializeObject<LoginResponse>(loginResponseJson);
-                        if (loginResult.isSuccess)
+                        var response = await client.PostAsync(Settings.ApiUrl, content);
+                        var responseJson = response.Content.ReadAsStringAsync().Result;
+                        LoginResponse result = JsonConvert.DeserializeObject<LoginResponse>(responseJson);
+                        if (result.isSuccess)
                         {
                             await UserDialogs.Instance.AlertAsync("Friend request sent", "Friend Request Success", "Okay");
                         }
@@ -907,16 +905,16 @@ namespace Norrabex.ViewModels
                     FriendRequestsinfo model = obj as FriendRequestsinfo;
                     using (HttpClient client = new HttpClient())
                     {
-                        var loginContent = new FormUrlEncodedContent(new[]
+                        var content = new FormUrlEncodedContent(new[]
                         {
                          new KeyValuePair<string, string>("action", "reject_friendship"),
                          new KeyValuePair<string, string>("friend_user_id", model.friends_user_id),
                          new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                       });
-                        var loginResponse = await client.PostAsync(Settings.ApiUrl, loginContent);
-                        var loginResponseJson = loginResponse.Content.ReadAsStringAsync().Result;
-                        FriendRequestResponseModel loginResult = JsonConvert.DeserializeObject<FriendRequestResponseModel>(loginResponseJson);
-                        if (loginResult.isSuccess)
+                        var response = await client.PostAsync(Settings.ApiUrl, content);
+                        var responseJson = response.Content.ReadAsStringAsync().Result;
+                        FriendRequestResponseModel result = JsonConvert.DeserializeObject<FriendRequestResponseModel>(responseJson);
+                        if (result.isSuccess)
                         {
                             UserDialogs.Instance.Loading().Hide();
                             // The row is removed only after a successful reply, so a failed reject
@@ -953,16 +951,16 @@ namespace Norrabex.ViewModels
                     FriendRequestsinfo model = obj as FriendRequestsinfo;
                     using (HttpClient client = new HttpClient())
                     {
-                        var loginContent = new FormUrlEncodedContent(new[]
+                        var content = new FormUrlEncodedContent(new[]
                         {
                          new KeyValuePair<string, string>("action", "accept_friendship"),
                          new KeyValuePair<string, string>("user_id", Settings.Psy_UserId),
                          new KeyValuePair<string, string>("friend_user_id", model.friends_user_id),
                       });
-                        var loginResponse = await client.PostAsync(Settings.ApiUrl, loginContent);
-                        var loginResponseJson = loginResponse.Content.ReadAsStringAsync().Result;
-                        FriendRequestResponseModel loginResult = JsonConvert.DeserializeObject<FriendRequestResponseModel>(loginResponseJson);
-                        if (loginResult.isSuccess)
+                        var response = await client.PostAsync(Settings.ApiUrl, content);
+                        var responseJson = response.Content.ReadAsStringAsync().Result;
+                        FriendRequestResponseModel result = JsonConvert.DeserializeObject<FriendRequestResponseModel>(responseJson);
+                        if (result.isSuccess)
                         {
                             // The row is removed before the loading dialog is hidden. The reject
                             // path hides first, but both finish with the row gone and the dialog

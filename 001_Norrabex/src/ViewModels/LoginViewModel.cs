@@ -64,7 +64,7 @@ namespace Norrabex.ViewModels
                 }
                 // The loading dialog is hidden on every path below: on failure, after the network
                 // branch, and in the catch.
-                UserDialogs.Instance.ShowLoading("Authenticating...", (MaskType?)Acr.UserDialogs.MaskType.Black);
+                UserDialogs.Instance.ShowLoading("Authenticating...", MaskType.Black);
                 if (CrossConnectivity.Current.IsConnected)
                 {
                     using (var client = new HttpClient())

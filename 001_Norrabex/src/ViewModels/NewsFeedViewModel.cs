@@ -22,7 +22,7 @@ namespace Norrabex.ViewModels
     /// </summary>
     public class NewsFeedViewModel : BaseViewModel
     {
-        private INavigation navigation;
+        private INavigation _navigation;
 
         private bool _isBackArrowVisible;
 
@@ -36,16 +36,16 @@ namespace Norrabex.ViewModels
 
         private ObservableCollection<comments> _getCommentsList = new ObservableCollection<comments>();
 
-        public NewsFeedViewModel(INavigation _navigation)
+        public NewsFeedViewModel(INavigation navigation)
         {
-            navigation = _navigation;
+            _navigation = navigation;
             Header = "Newsfeed";
             IsBackArrowVisible = IsCommentsVisible = false;
             IsNewsFeedVisible = true;
             Title = "Newsfeed";
             // Runs without being awaited, so the constructor returns before the feed arrives and
             // ShowNewsFeedList starts out as the empty collection created with the field.
-            OnPagePreparingRealData();
+            OnPagePreparing();
             OnCommentCommand = new DelegateCommand(OnCommentImageAsync);
             OnAddCommand = new DelegateCommand(OnAddImageAsync);
             OnLikeCommand = new DelegateCommand(OnLikeImageAsync);
@@ -61,7 +61,7 @@ namespace Norrabex.ViewModels
                     {
                         // Replaces the whole collection rather than merging, so any like toggled
                         // on screen is lost on reload.
-                        ShowNewsFeedList = await GetFriendsList();
+                        ShowNewsFeedList = await GetNewsFeedList();
                     }
                     catch (Exception ex)
                     {
@@ -80,7 +80,7 @@ namespace Norrabex.ViewModels
 
         private void OnCreatePostAsync(object obj)
         {
-            navigation.PushModalAsync(new CreatePostPage());
+            _navigation.PushModalAsync(new CreatePostPage());
         }
         private void OnNavigationBackAsync(object obj)
         {
@@ -102,8 +102,6 @@ namespace Norrabex.ViewModels
 
         private void OnLikeImageAsync(object obj)
         {
-            ObservableCollection<ShowFeed> showList = new ObservableCollection<ShowFeed>();
-
             var clickedItem = obj as ShowFeed;
            
             try
@@ -151,10 +149,10 @@ namespace Norrabex.ViewModels
                 IsCommentsVisible = IsBackArrowVisible = true;
                 IsNewsFeedVisible = false;
                 Title = "Comments";
-                var a = obj as ShowFeed;
-                if (a.comment.Count > 0)
+                var feed = obj as ShowFeed;
+                if (feed.comment.Count > 0)
                 {
-                    foreach (var item in a.comment)
+                    foreach (var item in feed.comment)
                     {
                         GetCommentsList.Add(item);
                     }
@@ -265,9 +263,9 @@ namespace Norrabex.ViewModels
                 OnPropertyChanged("Title");
             }
         }
-        public async void OnPagePreparingRealData()
+        public async void OnPagePreparing()
         {
-            ShowNewsFeedList = await GetFriendsList();
+            ShowNewsFeedList = await GetNewsFeedList();
         }
 
         /// <summary>
@@ -275,9 +273,9 @@ namespace Norrabex.ViewModels
         /// exception (shown in an alert), so callers can always assign the result to a bound
         /// property.
         /// </summary>
-        private async Task<ObservableCollection<ShowFeed>> GetFriendsList()
+        private async Task<ObservableCollection<ShowFeed>> GetNewsFeedList()
         {
-            ObservableCollection<ShowFeed> friendsList = new ObservableCollection<ShowFeed>();
+            ObservableCollection<ShowFeed> newsFeedList = new ObservableCollection<ShowFeed>();
             try
             {
                 if (CrossConnectivity.Current.IsConnected)
@@ -294,57 +292,57 @@ namespace Norrabex.ViewModels
 
                         // Blocks on .Result after the awaited post, so the body read is
                         // synchronous on the calling thread.
-                        var result = response.Content.ReadAsStringAsync().Result;
+                        var json = response.Content.ReadAsStringAsync().Result;
 
-                        var obj = JsonConvert.DeserializeObject<NewsFeedResponse>(result);
+                        var newsFeedResponse = JsonConvert.DeserializeObject<NewsFeedResponse>(json);
 
                         // When isSuccess is false, the server's error text is shown under a "Login
                         // Error" title whatever the failure was.
-                        if (obj.isSuccess == true)
+                        if (newsFeedResponse.isSuccess == true)
                         {
 
                             // Posts are numbered 1, 2, 3... in the order the server returns them;
                             // these numbers, not server ids, become feed_id.
                             var i = 0;
-                            foreach (var item in obj.newsfeed)
+                            foreach (var item in newsFeedResponse.newsfeed)
                             {
-                                var a = item.post_content;
+                                var postContent = item.post_content;
 
                                 // The last "http" in the text marks where the trailing media URL
                                 // starts. Everything before it is treated as status text.
-                                var lastUrl = a.LastIndexOf("http");
+                                var lastUrlIndex = postContent.LastIndexOf("http");
 
                                 string status = string.Empty;
                                 string image = string.Empty;
                                 var imageHeight = 0;
 
-                                if (lastUrl == -1)
+                                if (lastUrlIndex == -1)
                                 {
                                     // no urls
-                                    status = a;
+                                    status = postContent;
                                     image = null;
                                 }
-                                else if (a.Contains("[bpfb_video]"))
+                                else if (postContent.Contains("[bpfb_video]"))
                                 {
-                                    var lastVideLength = a.LastIndexOf("[bpfb_video]");
-                                    status = a.Substring(0, lastVideLength) + " [bpfb_video] " + a.Substring(lastUrl, a.Length - lastUrl);
+                                    var videoTagIndex = postContent.LastIndexOf("[bpfb_video]");
+                                    status = postContent.Substring(0, videoTagIndex) + " [bpfb_video] " + postContent.Substring(lastUrlIndex, postContent.Length - lastUrlIndex);
                                     image = null;
                                 }
                                 else
                                 {
-                                    status = a.Substring(0, lastUrl);
-                                    image = a.Substring(lastUrl, a.Length - lastUrl);
+                                    status = postContent.Substring(0, lastUrlIndex);
+                                    image = postContent.Substring(lastUrlIndex, postContent.Length - lastUrlIndex);
                                     // Repeatedly skips past the first 5 characters and looks for a
                                     // later "http", so only the last URL of a chain is kept as the
                                     // image.
                                     while(image.Length > 5)
                                     {
-                                        int imageCount = image.Substring(5).LastIndexOf("http");
-                                        if (imageCount == -1)
+                                        int nextUrlIndex = image.Substring(5).LastIndexOf("http");
+                                        if (nextUrlIndex == -1)
                                         {
                                             break;
                                         }
-                                        image = image.Substring(imageCount + 5, image.Length - imageCount - 5);
+                                        image = image.Substring(nextUrlIndex + 5, image.Length - nextUrlIndex - 5);
                                     }
                                     // The image row gets a fixed height of 200 only when an image
                                     // URL was found; text and video posts stay at 0.
@@ -397,7 +395,7 @@ namespace Norrabex.ViewModels
                                 {
                                     feedObj.LikeImage = "icon_like"; // icon_like
                                 }
-                                friendsList.Add(feedObj);
+                                newsFeedList.Add(feedObj);
 
                             }
 
@@ -405,7 +403,7 @@ namespace Norrabex.ViewModels
                         }
                         else
                         {
-                            await UserDialogs.Instance.AlertAsync(obj.error, "Login Error", "Okay");
+                            await UserDialogs.Instance.AlertAsync(newsFeedResponse.error, "Login Error", "Okay");
                         }
 
                     }
@@ -419,7 +417,7 @@ namespace Norrabex.ViewModels
             {
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
-            return friendsList;
+            return newsFeedList;
         }
 
     }

@@ -66,10 +66,7 @@ namespace Norrabex.ViewModels
 
         private async Task<ObservableCollection<NotificationInfo>> GetNotifications()
         {
-            ObservableCollection<NotificationInfo> friendsList = new ObservableCollection<NotificationInfo>();
-
-            // This list is never filled or read.
-            List<CustomPin> friendsLocationsList = new List<CustomPin>();
+            ObservableCollection<NotificationInfo> notificationsList = new ObservableCollection<NotificationInfo>();
             try
             {
                 if (CrossConnectivity.Current.IsConnected)
@@ -84,17 +81,17 @@ namespace Norrabex.ViewModels
 
                         var response = await client.PostAsync(Helpers.Settings.ApiUrl, values);
 
-                        var result = response.Content.ReadAsStringAsync().Result;
+                        var json = response.Content.ReadAsStringAsync().Result;
 
-                        var obj = JsonConvert.DeserializeObject<NotificationsModel>(result);
+                        var notificationsResponse = JsonConvert.DeserializeObject<NotificationsModel>(json);
 
                         // A false isSuccess gives an empty list with no message, unlike the news
                         // feed, which alerts.
-                        if(obj.isSuccess == true)
+                        if(notificationsResponse.isSuccess == true)
                         {
-                            foreach(var item in obj.notifications)
+                            foreach(var item in notificationsResponse.notifications)
                             {
-                                friendsList.Add(new NotificationInfo
+                                notificationsList.Add(new NotificationInfo
                                 {
                                     id = item.id,
                                     user_id=item.user_id,
@@ -124,7 +121,7 @@ namespace Norrabex.ViewModels
                 // exception message.
                 await Application.Current.MainPage.DisplayAlert("Exception", ex.Message, "OK");
             }
-            return friendsList;
+            return notificationsList;
         }
 
 

@@ -317,23 +317,23 @@ namespace Norrabex.ViewModels
             }
         }
 
-        bool _iIsStep1Visible;
+        bool _isStep1Visible;
         public bool IsStep1Visible
         {
-            get { return this._iIsStep1Visible; }
+            get { return this._isStep1Visible; }
             set
             {
-                this._iIsStep1Visible = value;
+                this._isStep1Visible = value;
                 OnPropertyChanged("IsStep1Visible");
             }
         }
-        bool _iIsStep2Visible;
+        bool _isStep2Visible;
         public bool IsStep2Visible
         {
-            get { return this._iIsStep2Visible; }
+            get { return this._isStep2Visible; }
             set
             {
-                this._iIsStep2Visible = value;
+                this._isStep2Visible = value;
                 OnPropertyChanged("IsStep2Visible");
             }
         }
@@ -672,16 +672,16 @@ namespace Norrabex.ViewModels
                         HttpResponseMessage postReponse = await client.PostAsync(Settings.ApiUrl, values);
                         string json = postReponse.Content.ReadAsStringAsync().Result;
 
-                        CouncilAndBreedModel loginResponse = JsonConvert.DeserializeObject<CouncilAndBreedModel>(json);
-                        if (loginResponse.isSuccess)
+                        CouncilAndBreedModel breedsAndCouncilsResponse = JsonConvert.DeserializeObject<CouncilAndBreedModel>(json);
+                        if (breedsAndCouncilsResponse.isSuccess)
                         {
                             // Councils and breeds are replaced only on success. After a failure
                             // they stay null until a later load succeeds.
-                            Council = loginResponse.councils;
-                            Breed = loginResponse.breeds;
+                            Council = breedsAndCouncilsResponse.councils;
+                            Breed = breedsAndCouncilsResponse.breeds;
                         }
                         else
-                            await UserDialogs.Instance.AlertAsync(loginResponse.error, "Login Error", "Okay");
+                            await UserDialogs.Instance.AlertAsync(breedsAndCouncilsResponse.error, "Login Error", "Okay");
                     }
                 }
                 else
@@ -701,7 +701,7 @@ namespace Norrabex.ViewModels
         /// </summary>
         private async void OnSaveProfileCommandAsync(object obj)
         {
-            int _age = 0;
+            int age = 0;
             for(int n = 0; n < ageList.Count(); n++)
             {
                 if (ageList[n].Equals(SelectedAge))
@@ -709,13 +709,13 @@ namespace Norrabex.ViewModels
                     // The list starts with the "Age" placeholder, so the stored age is the index
                     // minus one. For example, "0-1 year" at index 1 sends 0, and "Over 7 years" at
                     // index 8 sends 7. The placeholder, or a value not in the list, gives -1.
-                    _age = n - 1;
+                    age = n - 1;
                 }
             }
             // Clamping means "not chosen" is sent as 0, the same value as "0-1 year".
-            if (_age<0)
+            if (age<0)
             {
-                _age = 0;
+                age = 0;
             }
             // The service gets the sentence for dog lovers and an empty string otherwise. The load
             // path checks for "yes".
@@ -740,7 +740,7 @@ namespace Norrabex.ViewModels
                         new KeyValuePair<string, string>("user_id",Settings.Psy_UserId),
                         new KeyValuePair<string, string>("dog_name",Name),
                         new KeyValuePair<string, string>("dog_breed",SelectedBreed),
-                        new KeyValuePair<string, string>("dog_age",_age.ToString()),
+                        new KeyValuePair<string, string>("dog_age",age.ToString()),
                         new KeyValuePair<string, string>("dog_council",SelectedCouncil),
                         new KeyValuePair<string, string>("dog_country",SelectedCountry),
                         new KeyValuePair<string, string>("dog_biography",BioGraphy),
@@ -757,15 +757,15 @@ namespace Norrabex.ViewModels
                     var postReponse = await client.PostAsync(Settings.ApiUrl, values);
                     var json = postReponse.Content.ReadAsStringAsync().Result;
 
-                    LoginResponse loginResponse = JsonConvert.DeserializeObject<LoginResponse>(json);
+                    LoginResponse saveResponse = JsonConvert.DeserializeObject<LoginResponse>(json);
 
-                    if (loginResponse.isSuccess)
+                    if (saveResponse.isSuccess)
                     {
                         // A photo is uploaded only when a base64 string has been set. The success
                         // message is shown whatever the upload returns.
                         if (dog_imageBase64 != null)
                         {
-                            var _values = new FormUrlEncodedImageContent(new Dictionary<string, string>
+                            var imageContent = new FormUrlEncodedImageContent(new Dictionary<string, string>
                             {
                                 {"action", "dog_profile_pic" },
                                 {"user_id", Settings.Psy_UserId },
@@ -775,10 +775,10 @@ namespace Norrabex.ViewModels
                             // This is set after the profile post on the same client, so only the
                             // image request carries this header.
                             client.DefaultRequestHeaders.Range = new System.Net.Http.Headers.RangeHeaderValue(0, 1500000);
-                            var _postReponse = await client.PostAsync(Settings.ApiUrl, _values);
+                            var imageResponse = await client.PostAsync(Settings.ApiUrl, imageContent);
 
-                            var img_json = _postReponse.Content.ReadAsStringAsync().Result;
-                            LoginResponse img_loginResponse = JsonConvert.DeserializeObject<LoginResponse>(img_json);
+                            var imageJson = imageResponse.Content.ReadAsStringAsync().Result;
+                            LoginResponse imageResult = JsonConvert.DeserializeObject<LoginResponse>(imageJson);
                         }
 
                         // The spinner is hidden before the alert is awaited, so it does not cover
@@ -794,7 +794,7 @@ namespace Norrabex.ViewModels
                     else
                     {
                         UserDialogs.Instance.Loading().Hide();
-                        await UserDialogs.Instance.AlertAsync(loginResponse.error, "Failure", "Okay");
+                        await UserDialogs.Instance.AlertAsync(saveResponse.error, "Failure", "Okay");
                     }
                 }
                 // The form goes back to step 1 after both success and failure. This also changes
@@ -899,12 +899,12 @@ namespace Norrabex.ViewModels
             }
             // This runs after the catch, so the age picker is set even when the profile request
             // failed.
-            int _age;
-            int.TryParse(currentAge, out _age);
+            int storedAge;
+            int.TryParse(currentAge, out storedAge);
             // This reverses the save mapping by adding one, so a stored 3 selects "3-4 years". A
             // failed parse or an empty currentAge leaves 0, which selects "0-1 year". The stored
             // age must be 0 to 7 to land inside ageList.
-            SelectedAge = ageList[_age + 1];
+            SelectedAge = ageList[storedAge + 1];
         }
     }
 }

@@ -112,10 +112,10 @@ namespace Norrabex.ViewModels
                             // synchronously, and a non-JSON or error body fails in
                             // DeserializeObject and lands in the catch below.
                             var json = response.Content.ReadAsStringAsync().Result;
-                            var req = JsonConvert.DeserializeObject<RegistrationResponse>(json);
+                            var registrationResponse = JsonConvert.DeserializeObject<RegistrationResponse>(json);
                             // A null result from deserializing an empty body makes this throw,
                             // which is shown as an "Exception" alert.
-                            if (req.isSuccess)
+                            if (registrationResponse.isSuccess)
                             {
                                 // Hidden first so the success alert and sign-in are not covered by
                                 // the loading mask.
@@ -131,7 +131,7 @@ namespace Norrabex.ViewModels
                                 // Hidden here so the error alert is not covered by the loading
                                 // mask; the hide below runs again, which has no further effect.
                                 UserDialogs.Instance.Loading().Hide();
-                                await UserDialogs.Instance.AlertAsync(req.error, "Error", "Okay");
+                                await UserDialogs.Instance.AlertAsync(registrationResponse.error, "Error", "Okay");
                             }
                         }
                     }
