@@ -167,10 +167,10 @@ namespace Norrabex.Views
         {
            
             var result = await UserDialogs.Instance.ConfirmAsync("Show me more!", null, okText: "YES", cancelText: "NO");
-            var choosedSubs = result ? "YES" : "NO";
+            var answer = result ? "YES" : "NO";
             // Any answer other than NO opens the website; an empty or malformed Website makes the
             // Uri constructor throw inside this async void handler.
-            if (choosedSubs != "NO")
+            if (answer != "NO")
             {
                 Device.OpenUri(new Uri(_CategorryVM.Website));
             }

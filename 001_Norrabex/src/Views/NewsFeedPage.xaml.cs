@@ -2,7 +2,6 @@ using Norrabex.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
-using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 namespace Norrabex.Views
 {
@@ -18,7 +17,7 @@ namespace Norrabex.Views
             this.BindingContext = new NewsFeedViewModel(Navigation);
 			// Only the default constructor opts into the iOS safe area; the city overload keeps
 			// full-screen layout.
-			Page.SetUseSafeArea (this.On<Xamarin.Forms.PlatformConfiguration.iOS> (), true);
+			On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
         }
 
         public NewsFeedPage(string cityName,string icon)

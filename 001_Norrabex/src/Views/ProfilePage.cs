@@ -22,8 +22,7 @@ namespace Norrabex.Views
 		{
 			InitializeComponent();
 
-			Xamarin.Forms.Page safeareapage = this;
-			safeareapage.On<iOS>().SetUseSafeArea(true);
+			On<iOS>().SetUseSafeArea(true);
 
 
 
@@ -85,8 +84,8 @@ namespace Norrabex.Views
 			InitializeComponent();
 
 			this.Title = cityName;
-			// The cast uses Xamarin.Forms' string conversion, so icon is taken as a file name.
-			this.Icon = (FileImageSource)icon;
+			// Xamarin.Forms' string conversion takes icon as a file name.
+			this.Icon = icon;
 
 			// This constructor leaves profileVM unset and attaches no tap or switch handlers.
 			this.BindingContext = new ProfileViewModel(this.Navigation);

@@ -23,8 +23,8 @@ namespace Norrabex.Droid.Renderer
             // NewElement is null when the renderer is detached, so nothing is applied then.
             if (e.NewElement != null)
             {
-                var customPicker = e.NewElement as CustomEditor;
-                Control.Hint = customPicker.Placeholder;
+                var customEditor = e.NewElement as CustomEditor;
+                Control.Hint = customEditor.Placeholder;
                 Control.Background = null;
             }
         }
@@ -34,8 +34,8 @@ namespace Norrabex.Droid.Renderer
             // The placeholder can change after creation, so the hint is applied again here.
             if (e.PropertyName == CustomEditor.PlaceholderProperty.PropertyName)
             {
-                var customPicker = Element as CustomEditor;
-                Control.Hint = customPicker.Placeholder;
+                var customEditor = Element as CustomEditor;
+                Control.Hint = customEditor.Placeholder;
                 Control.Background = null;
             }
         }

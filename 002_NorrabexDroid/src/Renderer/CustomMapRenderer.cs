@@ -321,8 +321,7 @@ namespace Norrabex.Droid.Renderer
                         infoSubtitle.Visibility = ViewStates.Gone;
                         pawIcon.Visibility = ViewStates.Visible;
                         infoSubtitle.Text= customPin.Website;
-                        var catName = infoSubtitle.Text;
-                        Helpers.Constants.CatagoryIcon = catName;
+                        Helpers.Constants.CatagoryIcon = infoSubtitle.Text;
                        
 
                     }
@@ -427,7 +426,7 @@ namespace Norrabex.Droid.Renderer
 
             foreach (var pin in map.CustomPins)
             {
-                if ((pin).Position == position)
+                if (pin.Position == position)
                 {
                     return pin;
                 }

@@ -68,7 +68,7 @@ namespace Norrabex.Views.Components
             view.ImageIconActive.IsVisible = active;
             // Both colour keys must exist in the application resources and hold a Color, or the
             // lookup or the cast throws.
-            view.Label1.TextColor = active ? (Color) Application.Current.Resources["SelectedToolbarTextColor"] : (Color) Application.Current.Resources["UnselectedToolbarTextColor"];
+            view.TextLabel.TextColor = active ? (Color) Application.Current.Resources["SelectedToolbarTextColor"] : (Color) Application.Current.Resources["UnselectedToolbarTextColor"];
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Norrabex.Views.Components
             var view = (TopToolbarIconView) bindable;
             // The new value is dereferenced, so Text is expected to be non-null whenever it is
             // set.
-            view.Label1.Text = newvalue.ToString();
+            view.TextLabel.Text = newvalue.ToString();
         }
 
         /// <summary>
