@@ -68,7 +68,7 @@ namespace Api
         public Friendship Friendship(string a, string b) =>
             Friendships.FirstOrDefault(f => f.A == a && f.B == b || f.A == b && f.B == a);
 
-        public IEnumerable<(User User, Friendship Since)> FriendsOf(string id) =>
+        public IEnumerable<(User User, Friendship Friendship)> FriendsOf(string id) =>
             Friendships.Where(f => f.A == id || f.B == id).Select(f => (Find(f.A == id ? f.B : f.A), f));
 
         // Saves a base64 image as an upload; returns its file name, or null when it is not base64.
